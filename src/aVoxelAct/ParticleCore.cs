@@ -3,16 +3,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 
 using cyviLix;
-using cyviLix.kNTask.kNObject;
-using cyviLix.kNTask.kNObject.kN2d;
-using cyviLix.kNTask.kNObject.kN2d.kNControl;
-using cyviLix.kNTask.kNObject.kN2d.kNText;
-using cyviLix.kNTask.kNObject.kN2d.kNMenu;
 
 namespace aVoxelAct {
     public class clsParticleDetail_polygon {
@@ -55,7 +49,7 @@ namespace aVoxelAct {
                 m_cParticleDetail_polygon.wakeup(ref rsPos, ref rsColor, rcStr);
                 break;
             default:
-                clskMisc.SUPER_ASSERT(false, "particle core2 type error");
+                clskMisc.SUPER_ASSERT(false, 1346589490u, "particle core2 type error");
                 break;
             }
             return;

@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using cyviLix;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 
@@ -140,8 +139,8 @@ namespace aVoxelAct
             
             // Holding LT and RT together, as judged by beta, drops both amounts back to 0, which
             // returns Z to its default.
-            if (m_rcPeripheral.cPadM.beta(enmPad.BUTTON___LT) &&
-                m_rcPeripheral.cPadM.beta(enmPad.BUTTON___RT))
+            if (m_rcPeripheral.cPadM.beta(clskPad.P_L2) &&
+                m_rcPeripheral.cPadM.beta(clskPad.P_R2))
             {
                 m_f32L2 = m_f32R2 = 0;
             }
@@ -186,8 +185,8 @@ namespace aVoxelAct
             clskMisc.limit<float>(ref m_f32L2, 0, 1);
             clskMisc.limit<float>(ref m_f32R2, 0, 1);
             
-            if (m_rcPeripheral.cPadM.beta(enmPad.BUTTON___LT) &&
-                m_rcPeripheral.cPadM.beta(enmPad.BUTTON___RT))
+            if (m_rcPeripheral.cPadM.beta(clskPad.P_L2) &&
+                m_rcPeripheral.cPadM.beta(clskPad.P_R2))
             {
                 m_f32L2 = m_f32R2 = 0;
             }
@@ -230,8 +229,8 @@ namespace aVoxelAct
             clskMisc.limit<float>(ref m_f32L2, 0, 1);
             clskMisc.limit<float>(ref m_f32R2, 0, 1);
             
-            if (m_rcPeripheral.cPadM.beta(enmPad.BUTTON___LT) &&
-                m_rcPeripheral.cPadM.beta(enmPad.BUTTON___RT))
+            if (m_rcPeripheral.cPadM.beta(clskPad.P_L2) &&
+                m_rcPeripheral.cPadM.beta(clskPad.P_R2))
             {
                 m_f32L2 = m_f32R2 = 0;
             }

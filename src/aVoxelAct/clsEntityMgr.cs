@@ -89,8 +89,8 @@ namespace aVoxelAct
                 m_ObjectList.Add(_clsObj);
                 // Enemy types form the half-open range from ET___ENEMY_MIN up to but not including
                 // ET___ENEMY_MAX; such entities go into both lists.
-                if (enmObjectType.ET___ENEMY_MIN <= _clsObj.eType &&
-                    _clsObj.eType < enmObjectType.ET___ENEMY_MAX)
+                if (clsEntity.enmType.TP___ENEMY_START <= _clsObj.eType &&
+                    _clsObj.eType < clsEntity.enmType.TP___ENEMY_MAX)
                 {
                     m_EnemyList.Add(_clsObj);
                 }

@@ -265,6 +265,14 @@ namespace aVoxelAct
             TX___INDIRECT00,
             TX___MAX,
         }
+        public enum enmPri_Task
+        {
+            UI0 = 1000000000,
+        }
+        public enum enmPri_Render
+        {
+            UI0 = 1000000000,
+        }
 
         /// <summary>
         /// LoadContent will be called once per game and is the place to load

@@ -5,16 +5,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 
 using cyviLix;
-using cyviLix.kNTask.kNObject;
-using cyviLix.kNTask.kNObject.kN2d;
-using cyviLix.kNTask.kNObject.kN2d.kNControl;
-using cyviLix.kNTask.kNObject.kN2d.kNText;
-using cyviLix.kNTask.kNObject.kN2d.kNMenu;
 
 
 namespace aVoxelAct {
@@ -46,7 +40,7 @@ namespace aVoxelAct {
         }
 
         public static clsHelp RS() {
-            clskMisc.SUPER_ASSERT(tSingletonInstance != null, "... not exsit Singleton");
+            clskMisc.SUPER_ASSERT(tSingletonInstance != null, 1212501072u, "... not exsit Singleton");
             return tSingletonInstance;
         }
 
@@ -61,7 +55,7 @@ namespace aVoxelAct {
         }
 
         void renderReflect() {
-            m_cSceneTexture.setRenderTarget();
+            m_cSceneTexture.setRenderTarget(true);
             //--------------------------------------------
             // rendering.
             //--------------------------------------------
@@ -96,7 +90,7 @@ namespace aVoxelAct {
             renderReflect();
             clsPostEffect rcPostEffect = clsPostEffect.RS();
             rcPostEffect.setGlareDef(clsPostEffect.EGLARELIBTYPE.GLT_CHEAPLENS);
-            rcPostEffect.cSceneTexture.setRenderTarget();
+            rcPostEffect.cSceneTexture.setRenderTarget(true);
 
             //--------------------------------------------
             // rendering.

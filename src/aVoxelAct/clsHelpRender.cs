@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Storage;
@@ -59,7 +58,7 @@ namespace aVoxelAct
 			clskMisc.GPC(	1.0f, 1.0f, 1.0f );
 
 				
-			if( m_rcSys.eLanguage == enmLanguage.JAPANESE )
+			if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE )
 			{	y++;
 				string [] cComment = new string []
 				{

@@ -102,7 +102,7 @@ public class clsHud : clskLikeTask
 		//Effectセット
 		m_rcEffect.CurrentTechnique		= m_rcEffect.Techniques["technique_Indirect"];
 		m_rcEffect.Parameters["gTexture0"].SetValue(m_cTextures[(int)enmTex.TX___FOUR_CORNERS]);
-		m_rcEffect.Parameters["gTexture1"].SetValue(clsGame1.RS().cTextures[(int)clsGame1.enmTex.TX___BASE_SMOKE]);
+		m_rcEffect.Parameters["gTexture1"].SetValue(clsGame1.RS().cTextures[(int)clsGame1.enmAlwaysTex.TX___INDIRECT00]);
 		m_rcEffect.Parameters["g_mWorldViewProjection"].SetValue(clsCamera.RS().sOrthoMtx);
 		m_rcEffect.Parameters["g_fIndirectForce"].SetValue(0.1f);
 
@@ -115,7 +115,7 @@ public class clsHud : clskLikeTask
 		int					s32Y					= 0;
 		int					s32W					= clskSys.s32Width_h;
 		int					s32H					= clskSys.s32Height;
-		Color				sC						= new Color(255, 255, 255, m_u8FourCornersAlpha);
+		Color				sC						= new Color(255, 255, 255, (int)m_u8FourCornersAlpha);
 		VertexPositionColorTexture[]	aPCT;
 	
 		//左

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Media;
 using cyviLix;
 
@@ -58,7 +57,7 @@ namespace aVoxelAct
 				//	やっぱおなじにしたわ
 				clsSoundMgr.RS().pause_bgm();
 			}else{
-				clskMisc.SUPER_ASSERT( false, (uint)clsSys.enmFactoryErrorCode.EQ___PAUSE_INIT, "seq err");
+				clskMisc.SUPER_ASSERT( false, 1346458963u, "seq err");
 			}
 
 			uni_con();
@@ -97,11 +96,11 @@ namespace aVoxelAct
 			if( m_bSkill || m_bHelp ){ updateSkillHint(); return; }
 
 			m_rcPeripheral.setVibLR( 0, 0.0f );
-			if( m_rcPeripheral.cPadM.trig( clsPeripheral.enmPad.UP ) ){
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_UP | clskPad.P_A1_UP ) ){
 				m_eCursor --;
 				clsSoundMgr.RS().play( "se_adv_cursor_0" );
 			}else
-			if( m_rcPeripheral.cPadM.trig( clsPeripheral.enmPad.DN ) ){
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_DOWN | clskPad.P_A1_DOWN ) ){
 				m_eCursor ++;
 				clsSoundMgr.RS().play( "se_adv_cursor_0" );
 			}
@@ -110,25 +109,25 @@ namespace aVoxelAct
 
 			//ゲン
 			if( eItem == enmCursor.CS___LANGUAGE ){
-				if( m_rcPeripheral.cPadM.rep( clsPeripheral.enmPad.A ) ){
+				if( m_rcPeripheral.cPadM.rep( clskPad.P_A ) ){
 					m_rcSys.s32Language ^= 1;
 					clsSoundMgr.RS().play( "se_adv_cursor_0" );	//けたおと
 				}
 			}
 			//カメラさわる
-			if( ( eItem == enmCursor.CS___CAMERA ) && cyviLix.clskPeripheral.RS().cPadM.rep( clsPeripheral.enmPad.A ) ){
+			if( ( eItem == enmCursor.CS___CAMERA ) && cyviLix.clskPeripheral.RS().cPadM.rep( clskPad.P_A ) ){
 				clsSeqMgr.RS().bOptionCameraMode ^= true;
 				//いんごむ
 				clsCamera.RS().setGameMode();
 				clsSoundMgr.RS().play( "se_adv_cursor_0" );	//けたおと
 			}
 
-			if( m_rcPeripheral.cPadM.trig( clsPeripheral.enmPad.START ) || ( m_bGuideOpened && ! Guide.IsVisible ) ){
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_ST ) || ( m_bGuideOpened && ! Guide.IsVisible ) ){
 				m_eSelected = enmCursor.CS___RESUME;
 				clsSoundMgr.RS().play( "se_adv_no_0" );
 			}
 
-			if( m_rcPeripheral.cPadM.trig( clsPeripheral.enmPad.A ) ){
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_A ) ){
 				if( eItem == enmCursor.CS___SKILL ){
 					m_bSkill = true;
 				}else if( eItem == enmCursor.CS___HELP ){
@@ -145,7 +144,7 @@ namespace aVoxelAct
 		}
 		private void updateSkillHint()
 		{
-			if( m_rcPeripheral.cPadM.trig( clsPeripheral.enmPad.B ) ){
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_B ) ){
 				m_eSelected = enmCursor.CS___RESUME;
 				clsSoundMgr.RS().play( "se_adv_no_0" );
 
@@ -324,50 +323,50 @@ namespace aVoxelAct
 
 				while( u32SkillFlag != 0x100 ){
 					switch( u32Skill & u32SkillFlag ){
-						case clsBlockInfo.c_s32SKILL_WALL:
+						case clsEntity.KL___KABE:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_KABE, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-100, y+65, "ヨコ デ カベ クッツキ" );
 							}else{
 								clskMisc.GP2( x-80, y+65, "side:grab" );
 								clskMisc.GP2( x-80, y+84, " the wall" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_2JAMP:
+						case clsEntity.KL___2JUMP:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_2JUMP, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-70, y+65, "2ダンジャンプ" );
 							}else{
 								clskMisc.GP2( x-90, y+65, "can 2 jump" );
 								clskMisc.GP2( x-90, y+84, "  in jump" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_B_BLOCK:
+						case clsEntity.KL___MELEE:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_MELEE, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-130, y+65, "Bボタン デ ブロックハカイ" );
 							}else{
 								clskMisc.GP2( x-120, y+65, "B:destructible" );
 								clskMisc.GP2( x-120, y+84, "    blocks" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_MAX_HP:
+						case clsEntity.KL___HEART:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_HEART, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-110, y+65, "ヒットポイント 2バイ" );
 							}else{
 								clskMisc.GP2( x-90, y+65, "twice the" );
 								clskMisc.GP2( x-90, y+84, "hit points" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_B_D_BLOCK:
+						case clsEntity.KL___JITANDA:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_JITANDA, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-110, y+65, "シタ + B デ" );
 								clskMisc.GP2( x-110, y+84, " アシモトノ ブロックハカイ" );
 							}else{
@@ -376,19 +375,19 @@ namespace aVoxelAct
 								clskMisc.GP2( x-140, y+103, "  blocks at the foot" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_B_DASU:
+						case clsEntity.KL___B_DASH:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_B_DASH, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-80, y+65, "Xボタン デ ダッシュ" );
 							}else{
 								clskMisc.GP2( x-80, y+65, "X:on dash" );
 							}
 						}break;
-						case clsBlockInfo.c_s32SKILL_OMOTE:
+						case clsEntity.KL___HOLD:
 						{
 							renderSkillIcon( x, y, clsBlockInfo.enmBlockType.BT___MANUAL_HOLD, s32Cnt );
-							if( m_rcSys.eLanguage == clsSys.enmLanguage.EQ___JPN ){
+							if( m_rcSys.eLanguage == clskSys.enmLanguage.LN___JAPANESE ){
 								clskMisc.GP2( x-80, y+65, "Yボタン デ" );
 								clskMisc.GP2( x-80, y+84, "  イロイロモテル" );
 							}else{

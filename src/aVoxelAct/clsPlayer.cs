@@ -418,20 +418,20 @@ namespace aVoxelAct
 
 			if(       0 < (m_sVel.X) )
 			{
-				setState( (uint)enmState.INPUT_L ); // 左右入力フラグ
+				setState( ST___RIGHT_DIR ); // 左右入力フラグ
 				m_eDir  = cyviLix.clskMisc.enmDir.DIR___RIGHT;
 				m_eDir_r= cyviLix.clskMisc.enmDir.DIR___LEFT;
 
-				if( checkState_old( (uint)enmState.INPUT_L ) == false && cyviLix.clskMath.rand( 2 ) != 0 )
+				if( checkState_old( ST___RIGHT_DIR ) == false && cyviLix.clskMath.rand( 2 ) != 0 )
 					m_f32Rad_y = 3.1315928f;
 			}
 			else if( 0 > (m_sVel.X) ) // else ならゼロの時、前方向へ戻そうとしてしまう
 			{
-				resetState( (uint)enmState.INPUT_L ); // 左右入力フラグ
+				resetState( ST___RIGHT_DIR ); // 左右入力フラグ
 				m_eDir  = cyviLix.clskMisc.enmDir.DIR___LEFT;
 				m_eDir_r= cyviLix.clskMisc.enmDir.DIR___RIGHT;
 
-				if( checkState_old( (uint)enmState.INPUT_L ) == true && cyviLix.clskMath.rand( 2 ) != 0 )
+				if( checkState_old( ST___RIGHT_DIR ) == true && cyviLix.clskMath.rand( 2 ) != 0 )
 					m_f32Rad_y = -.01f;
 			}
 
@@ -448,11 +448,11 @@ namespace aVoxelAct
 				if( checkState( 0x40 ) == true )
 				{
 					m_f32Rad_y = cyviLix.clskMath.rad_90;
-					resetState( (uint)enmState.INPUT_L ); // 左右入力フラグ
+					resetState( ST___RIGHT_DIR ); // 左右入力フラグ
 				}
 			}
 
-			if( checkState( (uint)enmState.INPUT_L ) == true )
+			if( checkState( ST___RIGHT_DIR ) == true )
 				 	m_f32Rad_y = cyviLix.clskMath.LinearIpoEulerRad( m_f32Rad_y, 0         , m_of32Param_MeleeSec * m_f32Elapsed1_update ); // 方向転換
 			else	m_f32Rad_y = cyviLix.clskMath.LinearIpoEulerRad( m_f32Rad_y, 3.1415927f, m_of32Param_MeleeSec * m_f32Elapsed1_update ); // 方向転換
 		}
@@ -734,13 +734,13 @@ namespace aVoxelAct
 			clsBlockInfo.enmBlockType  eType = clsWorldEditorMgr.t_oeBlockType_items[ (int)(rcMapChip.m_of32MoveParam) ];
 			switch( eType )
 			{
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_MELEE  : setSkill( (uint)enmSkillFlag.MELEE   ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_HEART  : setSkill( (uint)enmSkillFlag.HEART   ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_JITANDA: setSkill( (uint)enmSkillFlag.JITANDA ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_B_DASH : setSkill( (uint)enmSkillFlag.B_DASH  ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_HOLD   : setSkill( (uint)enmSkillFlag.GRIP    ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_KABE   : setSkill( (uint)enmSkillFlag.KABE    ); break;
-			case    clsBlockInfo.enmBlockType.BT___MANUAL_2JUMP  : setSkill( (uint)enmSkillFlag.DB_JUMP ); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_MELEE  : setSkill( KL___MELEE); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_HEART  : setSkill( KL___HEART); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_JITANDA: setSkill( KL___JITANDA); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_B_DASH : setSkill( KL___B_DASH); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_HOLD   : setSkill( KL___HOLD); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_KABE   : setSkill( KL___KABE); break;
+			case    clsBlockInfo.enmBlockType.BT___MANUAL_2JUMP  : setSkill( KL___2JUMP); break;
 
 			case    clsBlockInfo.enmBlockType.BT___MANUAL_FIN    : setState( ST___GET_FIN ); break; //ゲームクリア
 			}
@@ -1335,7 +1335,7 @@ namespace aVoxelAct
 			if( checkState( 0x808 ) == true )
 			{
 				float  f32Dir = 1;
-				if( checkState( (uint)enmState.INPUT_L ) == false ) f32Dir = -1;
+				if( checkState( ST___RIGHT_DIR ) == false ) f32Dir = -1;
 
 				Vector3  vB=new Vector3(
 					     m_sPos.X + 8 * f32Dir

@@ -29,7 +29,7 @@ namespace aVoxelAct
 	    public int m_s32Keys;
 	    public int m_s32Tags;
 	    public int m_s32Men;
-	    public clsPlayer.enmSkill m_eSkill;
+	    public uint m_eSkill;
 	    public int m_s32GameHour;
 	    public int m_s32GameMinute;
 	    public float m_f32GameSec;

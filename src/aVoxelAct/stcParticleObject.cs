@@ -5,16 +5,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 
 using cyviLix;
-using cyviLix.kNTask.kNObject;
-using cyviLix.kNTask.kNObject.kN2d;
-using cyviLix.kNTask.kNObject.kN2d.kNControl;
-using cyviLix.kNTask.kNObject.kN2d.kNText;
-using cyviLix.kNTask.kNObject.kN2d.kNMenu;
 
 namespace aVoxelAct {
     public struct stcParticleObject : IVertexType {

@@ -7,6 +7,8 @@ using System;
 
 namespace cyviLix
 {
+    public delegate int Delegate_DebugMenu(int s32x, int s32y, int s32Cursor, float f32Fine);
+
     public class clskDetailMenu
     {
         public clskDetailMenu(ref String rcDetailNameI, Delegate_DebugMenu methodDelegateI)

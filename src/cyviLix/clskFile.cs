@@ -27,7 +27,7 @@ public class clskFile
 		}
 		catch(Exception)
 		{
-			clskError.set(clskError.enmError.FILE_OPEN_F, "{0}が存在しまテン", m_cName);
+			clskError.set(clskError.enmError.ER___FILE_NOT_EXIST, "{0}が存在しまテン", m_cName);
 			return false;
 		}
 		
@@ -266,7 +266,7 @@ public class clskFile
 			cTime				= File.GetLastWriteTime(s.ToString());
 			if(cTime.GetHashCode() == lTimeCode)
 			{
-				clskError.set(clskError.enmError.FILE_OPEN_F, "{0}が存在しまテン", s);
+				clskError.set(clskError.enmError.ER___FILE_NOT_EXIST, "{0}が存在しまテン", s);
 				return false;
 			}
 
