@@ -1,0 +1,9 @@
+namespace ContentWriters
+{
+    static class BlockWriter
+    {
+        public static void Write(string source, string output)
+        {
+        }
+    }
+}

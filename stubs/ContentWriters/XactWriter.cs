@@ -1,0 +1,9 @@
+namespace ContentWriters
+{
+    static class XactWriter
+    {
+        public static void Write(string source, string output)
+        {
+        }
+    }
+}
