@@ -7,6 +7,7 @@ namespace aVoxelAct
 	{
 		static void Main( string[] args )
 		{
+			clsGame1.RS().Components.Add(new Microsoft.Xna.Framework.Input.VirtualPad(clsGame1.RS()));
 			clsGame1.RS().Run();
 		}
 	}
