@@ -1,8 +1,10 @@
-// The bright parts: the 13-tap 5x5 blur (its weights add up to about 4.7 on white) above 4.0, so only
-// near-white areas go on to bloom and star.
+// The bright parts: the 13-tap 5x5 blur (its weights add up to about 4.7 on white) above 4.0, so only near-white
+// areas go on, scaled by the key g_fMiddleGray down to the strength the bloom and star passes (which add up to
+// gains of about a hundred) expect.
 uniform sampler2D gTexture0;
 uniform vec4 g_avSampleOffsets[16];
 uniform vec4 g_avSampleWeights[16];
+uniform vec4 g_fMiddleGray;
 varying vec2 vUV;
 
 void main()
@@ -10,5 +12,5 @@ void main()
     vec3 sum = vec3(0.0);
     for (int i = 0; i < 13; i++)
         sum += texture2D(gTexture0, vUV + g_avSampleOffsets[i].xy).rgb * g_avSampleWeights[i].rgb;
-    gl_FragColor = vec4(max(sum - 4.0, 0.0), 1.0);
+    gl_FragColor = vec4(max(sum - 4.0, 0.0) * g_fMiddleGray.x, 1.0);
 }
