@@ -4,15 +4,23 @@ using Xunit;
 
 namespace aVoxelAct.Tests
 {
+    [Collection("game")]
     public class EffectTests
     {
+        private readonly GameHarness m_cHarness;
+
+        public EffectTests(GameHarness cHarness)
+        {
+            m_cHarness = cHarness;
+        }
+
         // Loads Effect1 as clskSys does, sets every parameter the game sets with the type it sets it with (a
         // missing or mistyped one throws), and draws once with every technique the game selects (its GLSL compiles
         // and links).
         [Fact]
         public void Effect1HoldsEveryTechniqueAndParameterTheGameUses()
         {
-            GameThread.Run(() =>
+            m_cHarness.invoke(() =>
             {
                 Effect cEffect = clsGame1.RS().Content.Load<Effect>("Effect1");
                 GraphicsDevice cDevice = cEffect.GraphicsDevice;

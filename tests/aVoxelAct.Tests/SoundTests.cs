@@ -9,8 +9,13 @@ using Xunit;
 
 namespace aVoxelAct.Tests
 {
+    [Collection("game")]
     public class SoundTests
     {
+        public SoundTests(GameHarness cHarness)
+        {
+        }
+
         [Fact]
         public void EveryCueTheCodePlaysIsInTheBanks()
         {
@@ -20,7 +25,7 @@ namespace aVoxelAct.Tests
                 .Select(m => m.Groups[1].Value).Distinct().ToArray();
             Assert.Equal(30, ocNames.Length);
 
-            clsSoundMgr cSound = new clsSoundMgr();
+            clsSoundMgr cSound = clsSoundMgr.RS();
             foreach (string cName in ocNames) cSound.play(cName);
             cSound.update();
         }
@@ -28,7 +33,7 @@ namespace aVoxelAct.Tests
         [Fact]
         public void BgmLoopsPausesResumesAndStops()
         {
-            clsSoundMgr cSound = new clsSoundMgr();
+            clsSoundMgr cSound = clsSoundMgr.RS();
             FieldInfo cField = typeof(clsSoundMgr).GetField("m_cCue", BindingFlags.NonPublic | BindingFlags.Instance);
             cSound.setAndPlay_bgm("bgm_stage_0");
             Cue cCue = (Cue)cField.GetValue(cSound);

@@ -1,0 +1,95 @@
+using cyviLix;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace aVoxelAct.Tests
+{
+    [Collection("game")]
+    public class TitleTests
+    {
+        private readonly GameHarness h;
+
+        public TitleTests(GameHarness cHarness)
+        {
+            h = cHarness;
+            h.toTitle();
+        }
+
+        private static clsSeqMgr.enmSeq eSeq { get { return clsSeqMgr.RS().eSeq; } }
+
+        [Fact]
+        public void StartShowsTheTitleMenu()
+        {
+            h.step(60);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___EASY_MENU, eSeq);
+            Assert.False(clsStorage.RS().bBoot);
+        }
+
+        [Fact]
+        public void CursorReachesLanguageAndCameraWhichToggle()
+        {
+            int s32Language = clskSys.RS().s32Language;
+            bool bCamera = clsSeqMgr.RS().bOptionCameraMode;
+
+            h.down(4);                         // start, continue, credit, help, language
+            h.press(Buttons.A, 2);             // the toggle repeats on the second held frame
+            Assert.Equal(s32Language ^ 1, clskSys.RS().s32Language);
+            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+
+            h.down(1);
+            h.press(Buttons.A, 2);
+            Assert.Equal(!bCamera, clsSeqMgr.RS().bOptionCameraMode);
+
+            h.press(Buttons.A, 2);
+            h.up(1);
+            h.press(Buttons.A, 2);
+            Assert.Equal(s32Language, clskSys.RS().s32Language);
+            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+        }
+
+        [Fact]
+        public void StartEntersPlayWithThePlayerOnTheFloor()
+        {
+            h.press(Buttons.Start);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___GAME, eSeq);
+            h.stepUntil(() => clsPlayer.RS().checkState(clsEntity.ST___GROUND), 240);
+            float f32Y = clsPlayer.RS().sPos.Y;
+            h.step(30);
+            Assert.Equal(f32Y, clsPlayer.RS().sPos.Y);
+            Assert.False(clsSeqMgr.RS().isGamePause());
+            h.leaveGame();
+        }
+
+        [Fact]
+        public void HelpOpensAndGoesBack()
+        {
+            h.down(3);
+            h.press(Buttons.Start);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___HELP, eSeq);
+            h.step(30);
+            h.press(Buttons.B);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___EASY_MENU, eSeq);
+        }
+
+        [Fact]
+        public void CreditsOpenAndGoBack()
+        {
+            h.down(2);
+            h.press(Buttons.Start);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___CREDIT, eSeq);
+            h.step(70);                        // the credits leave only after their fade
+            h.press(Buttons.A);
+            Assert.Equal(clsSeqMgr.enmSeq.EQ___EASY_MENU, eSeq);
+        }
+
+        [Fact]
+        public void FinishGameAsksToEnd()
+        {
+            int s32Exits = h.s32ExitRequests;
+            h.up(1);                           // the cursor wraps from start to finish
+            h.press(Buttons.Start);
+            Assert.True(h.s32ExitRequests > s32Exits);
+            h.cGame.bFinish = false;
+        }
+    }
+}
