@@ -65,13 +65,15 @@ namespace cyviLix
 
             float f32Dst;
             Vector3.Dot(ref edge2, ref qvec, out f32Dst);
-            if (f32Dst * f32Inv_det < 0)
+            f32Dst *= f32Inv_det;
+            if (f32Dst < 0)
             {
                 return false;
             }
 
             //sNoramalは使わず
             float f32Len_ray = dir.Length();
+            f32Dst *= f32Len_ray;
 
             if (f32Len_ray < f32Dst)
             {
@@ -79,9 +81,9 @@ namespace cyviLix
                 return false;
             }
 
-            if (rf32MostDst < f32Len_ray)
+            if (rf32MostDst < f32Dst)
             {
-                rf32MostDst = f32Len_ray;
+                rf32MostDst = f32Dst;
             }
 
             return true;

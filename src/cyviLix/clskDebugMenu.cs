@@ -131,6 +131,16 @@ namespace cyviLix
         /// </summary>
         public void add(String rcTopNameI, String rcDetailNameI, Delegate_DebugMenu methodDelegateI)
         {
+            Int32 ii = m_List_top.IndexOf(rcTopNameI);
+            if (ii < 0)
+            {
+                m_List_top.Add(rcTopNameI);
+                m_TopMenuList.Add(new clskTopMenu(ref rcTopNameI, ref rcDetailNameI, methodDelegateI));
+            }
+            else
+            {
+                m_TopMenuList[ii].addDetailName(ref rcDetailNameI, methodDelegateI);
+            }
         }
 
         /// <summary>
@@ -138,6 +148,27 @@ namespace cyviLix
         /// </summary>
         public void sub(String rcTopNameI, String rcDetailNameI)
         {
+            Int32 ii = m_List_top.IndexOf(rcTopNameI);
+            if (ii < 0)
+            {
+                return;
+            }
+
+            m_TopMenuList[ii].getDetailMenuList.RemoveAll(e => e.cName == rcDetailNameI);
+            if (m_TopMenuList[ii].getDetailCount == 0)
+            {
+                m_List_top.RemoveAt(ii);
+                m_TopMenuList.RemoveAt(ii);
+            }
+
+            m_s32TopMemuCursor = -1;
+            m_s32DetailMemuCursor = -1;
+            m_s32DetailMemuCursor_old = -1;
+            m_s32DetailUpdateCursor = -1;
+
+            m_s32DelegateCursor = -1;
+
+            m_s32DelegateCursorNum = 0;
         }
 
 

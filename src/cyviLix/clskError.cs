@@ -40,7 +40,7 @@ public class clskError
 		default:
 		{
 			clskMisc.OR( "━━━━ hello! {0} ━━━━\n", clskMisc.cAppliNameVer );
-			clskMisc.OR( "error：" + m_cError );
+			clskMisc.OR( "error：{0}", m_cError );
 			break;
 		}
 		}

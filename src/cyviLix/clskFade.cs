@@ -50,7 +50,7 @@ public class clskFade : clskLikeTask_DrawableGameComponent
 	public sealed override void Draw(GameTime cGameTimeI)
 	{
 		m_rcRender2d.dataAll(
-			0, 0, clskSys.s32Width, clskSys.s32Height, new Color( m_sColor.R, m_sColor.G, m_sColor.B, m_f32Alpha ) );
+			0, 0, clskSys.s32Width, clskSys.s32Height, new Color( m_sColor.R/255f, m_sColor.G/255f, m_sColor.B/255f, m_f32Alpha ) );
 
 		base.Draw(cGameTimeI);
 	}

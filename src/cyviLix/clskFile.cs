@@ -67,7 +67,7 @@ public class clskFile
 			if(s32Ed < 0)	break;
 			i						= s32Ed;
 
-			while(s32St <= s32Ed)
+			while(s32St < s32Ed + cE.Length)
 			{
 				m_cBuffer_text[s32St++]		= '\n';
 			}
@@ -215,6 +215,7 @@ public class clskFile
 			if(s32St < 0)	break;
 			
 			i					= s32St							= s32St + 1;
+			if(m_cBuffer_text.Length <= s32St)	break;
 
 			if(m_cBuffer_text[s32St]	== '/'	||
 				m_cBuffer_text[s32St]	== '\\'	||
@@ -231,11 +232,7 @@ public class clskFile
 			}
 
 			s32St				= clskString.indexOf(ref m_cBuffer_text, '\n', s32St);
-			if(s32St < 0)
-			{
-				clskMisc.SUPER_ASSERT(false, 0x54232124, "why?");
-				continue;
-			}
+			if(s32St < 0)	s32St = m_cBuffer_text.Length;
 
 			i					= s32St;
 
@@ -258,7 +255,7 @@ public class clskFile
 		DateTime		cTime;
 		long			lTimeCode;
 
-		cTime					= new DateTime(1601, 1, 1, 9, 0, 0);
+		cTime					= DateTime.FromFileTime(0);
 		lTimeCode				= cTime.GetHashCode();
 
 		foreach(StringBuilder s in m_acFileListString)

@@ -210,7 +210,7 @@ namespace cyviLix
 		static public int rand( int s32MaxI ){ return m_cRandom.Next( s32MaxI ); }
 		static public int rand( int s32MinI, int s32MaxI ){ return m_cRandom.Next( s32MinI, s32MaxI ); }
 		//マイナス絶対値から絶対値までを返す
-		static public int randPM( int s32MaxI ){ return ( m_cRandom.Next() % ( (s32MaxI<<1) -1 ) ) - (s32MaxI-1); }
+		static public int randPM( int s32MaxI ){ return ( m_cRandom.Next() % ( (s32MaxI<<1) +1 ) ) - s32MaxI; }
 
 		static public float frand(){ return (float)m_cRandom.NextDouble(); }
 		static public float frand( float f32MaxI ){ return frand() * f32MaxI; }

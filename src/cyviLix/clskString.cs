@@ -89,9 +89,9 @@ public class clskString
 
 	public static int lastIndexOf( ref System.Text.StringBuilder rcSb, string cValue, int  s32StartIndex )
 	{
-		// Scans backward from s32StartIndex down to 1 and returns the nearest start where cValue
+		// Scans backward from s32StartIndex down to 0 and returns the nearest start where cValue
 		// fits and fully matches; otherwise returns -1.
-		for( ; 0 < s32StartIndex; s32StartIndex-- )
+		for( ; 0 <= s32StartIndex; s32StartIndex-- )
 		{
 			int	s32chk = 0;
 			for( int s32ii = 0; s32ii < cValue.Length && s32StartIndex + s32ii < rcSb.Length; s32ii++ )
@@ -111,7 +111,7 @@ public class clskString
 	}
 	public static int lastIndexOf( ref System.Text.StringBuilder rcSb, ref StringBuilder cValue, int  s32StartIndex )
 	{
-		for( ; 0 < s32StartIndex; s32StartIndex-- )
+		for( ; 0 <= s32StartIndex; s32StartIndex-- )
 		{
 			int	s32chk = 0;
 			for( int s32ii = 0; s32ii < cValue.Length && s32StartIndex + s32ii < rcSb.Length; s32ii++ )
@@ -132,7 +132,7 @@ public class clskString
 	public static int lastIndexOf( ref System.Text.StringBuilder rcSb, char c8Value, int  s32StartIndex )
 	{
 		// s32StartIndex must be below Length, since the first step indexes it directly.
-		for( ; 0 < s32StartIndex; s32StartIndex-- )
+		for( ; 0 <= s32StartIndex; s32StartIndex-- )
 		{
 			if ( rcSb[s32StartIndex] == c8Value )
 			{
@@ -166,7 +166,7 @@ public class clskString
 				return false;
 			}
 		}
-		return true;
+		return rcL.Length == rcR.Length;
 	}
 
 	public static void clear( ref System.Text.StringBuilder rcSb, int s32s, int s32e )
@@ -234,6 +234,7 @@ public class clskString
 		// Compares the Shift_JIS byte count with the character count. Any character that needs two
 		// bytes makes the whole string count as full-width: "abc" gives 3 and 3, so false, while
 		// one kanji among ASCII gives true.
+		System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 		int num = enc.GetByteCount(rcString);
 
