@@ -1,26 +1,20 @@
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using cyviLix;
-using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace aVoxelAct.Tests
 {
+    [Collection("game")]
     public class DebugMenuTests
     {
-        // The menu is a clskLikeTask, whose constructor reads clskSys.RS().cGraphicsDevice. With no game in this
-        // process a clskSys without a device stands in (no window). The menu reads the pad from a new clskPeripheral.
+        // The menu reads the game's merged pad; the game stands still between its updates, and the
+        // pad's masks are set here directly.
+        public DebugMenuTests(GameHarness cHarness)
+        {
+        }
+
         private static clskDebugMenu newMenu()
         {
-            if (clskSys.RS() == null)
-            {
-                clskSys cSys = (clskSys)RuntimeHelpers.GetUninitializedObject(typeof(clskSys));
-                typeof(clskSys).GetField("m_cGraphics", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(cSys, RuntimeHelpers.GetUninitializedObject(typeof(GraphicsDeviceManager)));
-                typeof(clskSys).GetField("tSingletonInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, cSys);
-            }
-            new clskPeripheral();
             return new clskDebugMenu();
         }
 
@@ -57,6 +51,7 @@ namespace aVoxelAct.Tests
             press(cMenu, clskPad.P_DOWN);                       // edit cursor 0
             clskPeripheral.RS().cPadM.u32Beta = clskPad.P_L1;   // fine button held
             cMenu.renderDetail(4, 2);
+            clskPeripheral.RS().cPadM.u32Beta = 0;
 
             // y moves below the title and the two top entries
             Assert.Equal(new[] { "speed 4,5 -1 1", "speed 4,5 0 10" }, acCalls);
