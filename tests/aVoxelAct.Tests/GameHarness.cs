@@ -88,17 +88,19 @@ namespace aVoxelAct.Tests
         public void up(int s32Times) { for (int i = 0; i < s32Times; i++) press(Buttons.DPadUp); }
 
         /// <summary>
-        /// Brings the game to a title menu that takes input: through the screens' own exits where
-        /// the game is in play, and with a fresh save folder, so no save from another test moves
-        /// the cursor.
+        /// Brings the game to a new title menu that takes input, with a fresh save folder: the
+        /// screens' own exits leave play; the title is entered twice, as its cursor follows the save
+        /// the storage knew when the title opened.
         /// </summary>
         public void toTitle()
         {
             freshSaveFolder();
             if (clsSeqMgr.RS().eSeq == clsSeqMgr.enmSeq.EQ___GAME) leaveGame();
-            if (clsSeqMgr.RS().eSeq != clsSeqMgr.enmSeq.EQ___EASY_MENU)
+            for (int i = 0; i < 2; i++)
+            {
                 invoke(() => clsSeqMgr.RS().changeSeq(clsSeqMgr.enmSeq.EQ___EASY_MENU));
-            stepUntil(() => !clsStorage.RS().bBoot);
+                stepUntil(() => !clsStorage.RS().isRequest(), 300);
+            }
             step(70);                          // the title's fade in
         }
 

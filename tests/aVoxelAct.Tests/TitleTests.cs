@@ -88,6 +88,7 @@ namespace aVoxelAct.Tests
             int s32Exits = h.s32ExitRequests;
             h.up(1);                           // the cursor wraps from start to finish
             h.press(Buttons.Start);
+            h.step();                          // the game asks to exit at the end of its next frame
             Assert.True(h.s32ExitRequests > s32Exits);
             h.cGame.bFinish = false;
         }
