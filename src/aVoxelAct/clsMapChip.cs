@@ -119,7 +119,7 @@ namespace aVoxelAct
                 if ((object)sL == null) { return true; }
                 else            { return false; }
             }
-            else if (sL.m_s32No == sR.m_s32No) 
+            else if ((object)sL != null && sL.m_s32No == sR.m_s32No) 
             {
                 return true; 
             }

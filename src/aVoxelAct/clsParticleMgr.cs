@@ -151,7 +151,7 @@ namespace aVoxelAct
 			if( m_s32ActiveParticleObjects + 1 < MaxGameObjectCount )
 			{
 				//	描画し得る上限がまだある
-				m_acParticleObject[ ++m_s32ActiveParticleObjects ].setPar( ref rsPos, ref rsVel, ref rsColor, 
+				m_acParticleObject[ m_s32ActiveParticleObjects++ ].setPar( ref rsPos, ref rsVel, ref rsColor, 
 																		f32TimeK * 0.35f,
 																		f32G );
 			}
@@ -518,12 +518,11 @@ namespace aVoxelAct
 
 		/// <summary>
 		/// Draws all live instanced particles in a single instanced call, switches the effect back
-		/// to technique_PNC, then calls render2. With no instanced particles it returns at once, so
-		/// render2 is skipped too.
+		/// to technique_PNC, then calls render2. With no instanced particles it only calls render2.
 		/// </summary>
 		public void render()
 		{
-			if ( m_s32ActiveParticleObjects == 0 )			return;
+			if ( m_s32ActiveParticleObjects == 0 )			{ render2(); return; }
 
 			//	ハードウェアーインスタンシングの描画
 			

@@ -284,6 +284,8 @@ namespace aVoxelAct
 		/// </summary>
 		override public void restart( bool bAllClear )
 		{
+			m_rcWorldEditorMgr = clsWorldEditorMgr.RS();
+			if( eTaskMode == (uint)enmTaskMode.LT___NONE ) bAllClear = true;
 			base.restart( bAllClear );
 
 
@@ -938,7 +940,7 @@ namespace aVoxelAct
 		/// <param name="rcMapChip_out_nullable"></param>
 		private void setDamage( clsMapChip rcMapChip_out_nullable )
 		{
-			if( 0 < m_f32RainbowSec ) // レインボー中は
+			if( 0 < m_f32RainbowSec && null != rcMapChip_out_nullable ) // レインボー中は
 			{
 				m_rcWorldEditorMgr.changeMapChip( rcMapChip_out_nullable, true, m_eDir );
 				return;

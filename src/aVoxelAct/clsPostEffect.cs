@@ -796,16 +796,15 @@ namespace aVoxelAct {
             float fAttnAngle = (float)Math.Atan(cyviLix.clskMath.PI_DIV8);
 
             Vector4 XMDefalutCol = new Vector4(0.63f, 0.63f, 0.63f, 0.0f);
-            // Fills s_aaColor so that entry ps × 8 + i blends gray 0.63 toward aberration colour i
-            // by the preset's factor. With factor 0.5, the red entry (1.0, 0.2, 0.2) becomes
-            // (0.815, 0.415, 0.415). The spectral presets' factor of 1.5 extrapolates it to
-            // (1.185, -0.015, -0.015).
+            // Fills s_aaColor so that entry ps × 8 + i first moves aberration colour i toward gray
+            // 0.63 by (ps + 1) / MAX_PASSES, so each later pass is grayer, then blends gray toward
+            // that colour by the preset's factor (the spectral presets' 1.5 extrapolates past it).
             for (int ps = 0; ps < MAX_PASSES; ps++) {
                 float fLerpK = (float)(ps + 1) / (float)MAX_PASSES;
 
                 for (int i = 0; i < NUM_SAMPLES; i++) {
                     Vector4 XMCol = m_avChromaticAberrationColor[i];
-                    Vector4.Lerp(XMCol, XMDefalutCol, fLerpK);
+                    XMCol = Vector4.Lerp(XMCol, XMDefalutCol, fLerpK);
                     Vector4.Lerp(ref XMDefalutCol, ref XMCol, m_GlareDef.m_fChromaticAberration, out s_aaColor[ps * NUM_SAMPLES + i]);
                 }
             }

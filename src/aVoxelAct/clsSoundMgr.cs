@@ -53,12 +53,12 @@ namespace aVoxelAct
 
         public void pause_bgm()
         {
-            m_cCue.Pause();
+            if (m_cCue != null) m_cCue.Pause();
         }
 
         public void resume_bgm()
         {
-            m_cCue.Resume();
+            if (m_cCue != null) m_cCue.Resume();
         }
 
         public void stop_bgm()

@@ -43,6 +43,7 @@ namespace cyviLix
 
       public void update()
       {
+         m_cKeyBoard.update();
          m_s32PadNum = 0;
          m_cActivePad.clear();
 
