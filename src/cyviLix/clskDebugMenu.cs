@@ -161,14 +161,12 @@ namespace cyviLix
                 m_TopMenuList.RemoveAt(ii);
             }
 
-            m_s32TopMemuCursor = -1;
-            m_s32DetailMemuCursor = -1;
-            m_s32DetailMemuCursor_old = -1;
-            m_s32DetailUpdateCursor = -1;
-
-            m_s32DelegateCursor = -1;
-
-            m_s32DelegateCursorNum = 0;
+            // The menu cursors go back to their start; the main cursor and the quick mode stay.
+            enmCursor eCursor = m_eCursor;
+            enmQuickTrig eQuickTrig = m_eQuickTrig;
+            reinit();
+            m_eCursor = eCursor;
+            m_eQuickTrig = eQuickTrig;
         }
 
 
