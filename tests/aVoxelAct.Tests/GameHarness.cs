@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using cyviLix;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -20,6 +23,10 @@ namespace aVoxelAct.Tests
     {
         public VirtualPad cPad;
         public int s32ExitRequests;
+        /// <summary>Whether the frames stepped are drawn: llvmpipe draws slowly, so waits nobody looks at may turn it off.</summary>
+        public bool bDraw = true;
+        /// <summary>The texts (clskMisc.GP) the last frame printed, if it was drawn.</summary>
+        public readonly List<clskOneFontMessage> ocTexts = new List<clskOneFontMessage>();
 
         private readonly SemaphoreSlim m_cGo = new SemaphoreSlim(0);
         private readonly SemaphoreSlim m_cUpdated = new SemaphoreSlim(0);
@@ -84,24 +91,54 @@ namespace aVoxelAct.Tests
             step();
         }
 
+        /// <summary>Holds the buttons until the condition holds (failing after s32MaxFrames), then lets them go.</summary>
+        public void holdUntil(Buttons eButtons, Func<bool> bCondition, int s32MaxFrames = 600)
+        {
+            cPad.Held = eButtons;
+            stepUntil(bCondition, s32MaxFrames);
+            cPad.Held = 0;
+        }
+
+        public bool shows(string cText) { return ocTexts.Exists(t => t.cMessage == cText); }
+
         public void down(int s32Times) { for (int i = 0; i < s32Times; i++) press(Buttons.DPadDown); }
         public void up(int s32Times) { for (int i = 0; i < s32Times; i++) press(Buttons.DPadUp); }
 
         /// <summary>
-        /// Brings the game to a new title menu that takes input, with a fresh save folder: the
-        /// screens' own exits leave play; the title is entered twice, as its cursor follows the save
-        /// the storage knew when the title opened.
+        /// Brings the game to a new title menu that takes input, with a fresh save folder (or, as a new
+        /// start of the game, with the same one): the screens' own exits leave play; the title is
+        /// entered twice, as its cursor follows the save the storage knew when the title opened.
         /// </summary>
-        public void toTitle()
+        public void toTitle(bool bFreshSave = true)
         {
-            freshSaveFolder();
+            bDraw = false;
+            cPad.Held = 0;
+            if (bFreshSave)
+            {
+                freshSaveFolder();
+                invoke(() =>                   // what a new start without a save has
+                {
+                    clsSeqMgr.RS().s32ClearCnt = 0;
+                    clsSeqMgr.RS().bOptionCameraMode = false;
+                    clskSys.RS().eLanguage = clskSys.enmLanguage.LN___ENGLISH;
+                });
+            }
             if (clsSeqMgr.RS().eSeq == clsSeqMgr.enmSeq.EQ___GAME) leaveGame();
             for (int i = 0; i < 2; i++)
             {
                 invoke(() => clsSeqMgr.RS().changeSeq(clsSeqMgr.enmSeq.EQ___EASY_MENU));
                 stepUntil(() => !clsStorage.RS().isRequest(), 300);
             }
-            step(70);                          // the title's fade in
+            step(69);                          // the title's fade in
+            bDraw = true;
+            step();
+        }
+
+        /// <summary>Starts a game from the title and waits until the player stands on the floor.</summary>
+        public void startGame()
+        {
+            press(Buttons.Start);
+            stepUntil(() => clsPlayer.RS().checkState(clsEntity.ST___GROUND), 240);
         }
 
         /// <summary>Start opens the pause; "go to title" and OK return to the title menu.</summary>
@@ -129,6 +166,7 @@ namespace aVoxelAct.Tests
                 cPad = new VirtualPad(cGame);
                 cGame.Components.Add(cPad);
                 cGame.Components.Add(new Gate(this, cGame));
+                cGame.Components.Add(new Texts(this, cGame));
                 cGame.Exiting += (s, e) => { s32ExitRequests++; e.Cancel = true; };
                 cGame.Run();
             }
@@ -145,7 +183,7 @@ namespace aVoxelAct.Tests
 
         /// <summary>
         /// The last update of each frame: hands control to the test and, once let go, restarts the
-        /// game's clock, so every frame is one fixed-step update and one draw.
+        /// game's clock, so every frame is one fixed-step update and one draw (none while bDraw is off).
         /// </summary>
         private class Gate : GameComponent
         {
@@ -164,7 +202,27 @@ namespace aVoxelAct.Tests
                 Action cAction = m_rcHarness.m_cAction;
                 m_rcHarness.m_cAction = null;
                 if (cAction != null) cAction();
+                m_rcHarness.ocTexts.Clear();
+                if (!m_rcHarness.bDraw) Game.SuppressDraw();
                 Game.ResetElapsedTime();
+            }
+        }
+
+        /// <summary>Drawn just before clsEnd prints the frame's texts: keeps a copy of them.</summary>
+        private class Texts : DrawableGameComponent
+        {
+            private static readonly FieldInfo t_cList = typeof(clskMisc).GetField("t_sOneGp_list", BindingFlags.NonPublic | BindingFlags.Static);
+            private readonly GameHarness m_rcHarness;
+
+            public Texts(GameHarness rcHarness, Game cGame) : base(cGame)
+            {
+                m_rcHarness = rcHarness;
+                DrawOrder = 2099999999;
+            }
+
+            public override void Draw(GameTime cGameTime)
+            {
+                m_rcHarness.ocTexts.AddRange((List<clskOneFontMessage>)t_cList.GetValue(null));
             }
         }
     }
