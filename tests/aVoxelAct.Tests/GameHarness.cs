@@ -99,6 +99,31 @@ namespace aVoxelAct.Tests
             cPad.Held = 0;
         }
 
+        /// <summary>
+        /// From the top of a menu whose s32Down-th row below is "language" and the next "camera":
+        /// A toggles each alone (on the second held frame, as it repeats), and toggled again both are back.
+        /// </summary>
+        public void toggleLanguageAndCamera(int s32Down)
+        {
+            int s32Language = clskSys.RS().s32Language;
+            bool bCamera = clsSeqMgr.RS().bOptionCameraMode;
+
+            down(s32Down);
+            press(Buttons.A, 2);
+            Assert.Equal(s32Language ^ 1, clskSys.RS().s32Language);
+            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+
+            down(1);
+            press(Buttons.A, 2);
+            Assert.Equal(!bCamera, clsSeqMgr.RS().bOptionCameraMode);
+
+            press(Buttons.A, 2);
+            up(1);
+            press(Buttons.A, 2);
+            Assert.Equal(s32Language, clskSys.RS().s32Language);
+            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+        }
+
         public bool shows(string cText) { return ocTexts.Exists(t => t.cMessage == cText); }
 
         public void down(int s32Times) { for (int i = 0; i < s32Times; i++) press(Buttons.DPadDown); }

@@ -109,21 +109,8 @@ namespace aVoxelAct.Tests
         public void LanguageAndCameraToggle()
         {
             h.startGame();
-            int s32Language = clskSys.RS().s32Language;
-            bool bCamera = clsSeqMgr.RS().bOptionCameraMode;
             h.press(Buttons.Start);
-            h.down(4);
-            h.press(Buttons.A, 2);             // the toggle repeats on the second held frame
-            Assert.Equal(s32Language ^ 1, clskSys.RS().s32Language);
-            h.down(1);
-            h.press(Buttons.A, 2);
-            Assert.Equal(!bCamera, clsSeqMgr.RS().bOptionCameraMode);
-
-            h.press(Buttons.A, 2);
-            h.up(1);
-            h.press(Buttons.A, 2);
-            Assert.Equal(s32Language, clskSys.RS().s32Language);
-            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+            h.toggleLanguageAndCamera(4);      // resume, check point, skill, help, language
             h.press(Buttons.Start);
             Assert.False(bPaused);
             h.leaveGame();

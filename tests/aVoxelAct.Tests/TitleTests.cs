@@ -28,23 +28,7 @@ namespace aVoxelAct.Tests
         [Fact]
         public void CursorReachesLanguageAndCameraWhichToggle()
         {
-            int s32Language = clskSys.RS().s32Language;
-            bool bCamera = clsSeqMgr.RS().bOptionCameraMode;
-
-            h.down(4);                         // start, continue, credit, help, language
-            h.press(Buttons.A, 2);             // the toggle repeats on the second held frame
-            Assert.Equal(s32Language ^ 1, clskSys.RS().s32Language);
-            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
-
-            h.down(1);
-            h.press(Buttons.A, 2);
-            Assert.Equal(!bCamera, clsSeqMgr.RS().bOptionCameraMode);
-
-            h.press(Buttons.A, 2);
-            h.up(1);
-            h.press(Buttons.A, 2);
-            Assert.Equal(s32Language, clskSys.RS().s32Language);
-            Assert.Equal(bCamera, clsSeqMgr.RS().bOptionCameraMode);
+            h.toggleLanguageAndCamera(4);      // start, continue, credit, help, language
         }
 
         [Fact]
