@@ -1,4 +1,3 @@
-using cyviLix;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
