@@ -130,8 +130,7 @@ namespace aVoxelAct
         public void render_RT()
         {
             //depth情報はいらない
-            m_rcGraphicsDevice.DepthStencilState = DepthStencilState.None;
-            m_rcGraphicsDevice.DepthStencilState.DepthBufferFunction = CompareFunction.Always;
+            m_rcGraphicsDevice.DepthStencilState = new DepthStencilState(){ DepthBufferEnable = false, DepthBufferFunction = CompareFunction.Always };
 
             foreach(var _clsObj in m_ObjectList)
             {
@@ -140,8 +139,7 @@ namespace aVoxelAct
             
             // Depth state is restored after the loop so that later drawing gets the default depth
             // test again.
-            m_rcGraphicsDevice.DepthStencilState = DepthStencilState.Default;
-            m_rcGraphicsDevice.DepthStencilState.DepthBufferFunction = CompareFunction.LessEqual;            
+            m_rcGraphicsDevice.DepthStencilState = new DepthStencilState(){ DepthBufferFunction = CompareFunction.LessEqual };
         }        
 
        #endregion

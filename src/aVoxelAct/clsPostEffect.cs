@@ -421,8 +421,8 @@ namespace aVoxelAct {
                 }
             }
 
-            // Scale the weights by the total weight
-            float weightScale = (totalWeight) / 1.0f;
+            // Normalize the weights, so that they add up to 1
+            float weightScale = 1.0f / (totalWeight);
             for (int p = 0; p < index; p++) {
                 avSampleWeights[p] *= weightScale;
             }
@@ -574,6 +574,11 @@ namespace aVoxelAct {
 
             m_rcSys.cEffect.CurrentTechnique = m_rcEffect.Techniques["technique_GaussBlur5x5PS"];
             m_rcSys.cEffect.Parameters["g_avSampleOffsets"].SetValue(avSampleOffsets);
+            // The four taps are averaged; the blur's other taps weigh nothing.
+            for (int i = 0; i < avSampleWeights.Length; i++) {
+                avSampleWeights[i] = (i < 4) ? new Vector4(0.25f) : Vector4.Zero;
+            }
+            m_rcSys.cEffect.Parameters["g_avSampleWeights"].SetValue(avSampleWeights);
 
             m_rcGraphicsDevice.SamplerStates[0] = SamplerState.PointClamp;
 
@@ -657,10 +662,10 @@ namespace aVoxelAct {
         }
 
         /// <summary>
-        /// Binds star slots 4–7 to gTexture0–3 and sets each of the first dwNumSrcTextures weights
-        /// to 1/dwNumSrcTextures, for example 0.25 each for four lines. technique_MergeTextures_4PS
-        /// then combines them into the destination. With zero lines the loop sets no weights or
-        /// sampler states.
+        /// Binds star slots 4–11 to gTexture0–7, sets each of the first dwNumSrcTextures weights
+        /// to 1/dwNumSrcTextures, for example 0.25 each for four lines, and the others to zero.
+        /// technique_MergeTextures_4PS, or technique_MergeTextures_8PS for more than four lines,
+        /// then combines them into the destination. With zero lines the destination is black.
         /// </summary>
         private void MergeTextures(cyviLix.clskRenderTarget rcSrcTexture, int dwNumSrcTextures, cyviLix.clskRenderTarget rcDstTexture) {
             rcDstTexture.setRenderTarget(false);
@@ -671,14 +676,18 @@ namespace aVoxelAct {
             m_rcSys.cEffect.Parameters["gTexture1"].SetValue(m_acStarTextures[5].getTexture);
             m_rcSys.cEffect.Parameters["gTexture2"].SetValue(m_acStarTextures[6].getTexture);
             m_rcSys.cEffect.Parameters["gTexture3"].SetValue(m_acStarTextures[7].getTexture);
+            m_rcSys.cEffect.Parameters["gTexture4"].SetValue(m_acStarTextures[8].getTexture);
+            m_rcSys.cEffect.Parameters["gTexture5"].SetValue(m_acStarTextures[9].getTexture);
+            m_rcSys.cEffect.Parameters["gTexture6"].SetValue(m_acStarTextures[10].getTexture);
+            m_rcSys.cEffect.Parameters["gTexture7"].SetValue(m_acStarTextures[11].getTexture);
 
 
-            for (int i = 0; i < dwNumSrcTextures; i++) {
+            for (int i = 0; i < MAX_STARLINES; i++) {
                 m_rcGraphicsDevice.SamplerStates[i] = SamplerState.PointClamp;
-                avSampleWeights[i] = vWhite * 1.0f / dwNumSrcTextures;
+                avSampleWeights[i] = (i < dwNumSrcTextures) ? vWhite * 1.0f / dwNumSrcTextures : Vector4.Zero;
             }
 
-            m_rcSys.cEffect.CurrentTechnique = m_rcEffect.Techniques["technique_MergeTextures_4PS"];
+            m_rcSys.cEffect.CurrentTechnique = m_rcEffect.Techniques[(dwNumSrcTextures <= 4) ? "technique_MergeTextures_4PS" : "technique_MergeTextures_8PS"];
             m_rcSys.cEffect.Parameters["g_avSampleWeights"].SetValue(avSampleWeights);
 
             m_rcRender2d.dataAll(0, 0, m_s32RENDER_SIZE_W, m_s32RENDER_SIZE_H, m_rcSys.cEffect);

@@ -345,11 +345,24 @@ namespace aVoxelAct
 		    // Read the data from the file.
 		    Stream stream = container.OpenFile(m_ocFileName, FileMode.Open);
 		    XmlSerializer serializer = new XmlSerializer(typeof(stcSaveLoadData));
-		    m_sSaveLoadData = (stcSaveLoadData)serializer.Deserialize(stream);
+		    try
+		    {
+			    m_sSaveLoadData = (stcSaveLoadData)serializer.Deserialize(stream);
+		    }
+		    catch (InvalidOperationException)
+		    {
+			    /* A broken file counts as none */
+			    m_bBoot = false;
+			    m_bExistFile = false;
 
-		    stream.Close();
-		    // Dispose the container, to commit changes.
-		    container.Dispose();
+			    return;
+		    }
+		    finally
+		    {
+			    stream.Close();
+			    // Dispose the container, to commit changes.
+			    container.Dispose();
+		    }
 
 		    /* その他ローディング処理 */
 		    clsSeqMgr rcScqMgr = clsSeqMgr.RS();

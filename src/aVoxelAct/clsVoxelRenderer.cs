@@ -122,7 +122,7 @@ namespace aVoxelAct
             //インデックスを更新
             {
                 int s32Indices = rsSetBlockList.Count * t_Indices_block.Length;
-                m_s32Vertices = s32Indices;
+                m_s32Vertices = rsSetBlockList.Count * t_sVertices_PN.Length;
                 m_s32Primitives = s32Indices / 3;
                 m_cIndexBuffer_voxel = new IndexBuffer(m_rcGraphicsDevice,
                     typeof(short), s32Indices, BufferUsage.WriteOnly);

@@ -646,17 +646,17 @@ namespace aVoxelAct
                     // プレイヤーが同じMapChipを持ってるか
                     if(m_rcPlayer.checkState(1U<<13)) {
                         // プレイヤー立ち
-                        _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X, m_rcPlayer.sPos.Y + m_rcPlayer.cBlocks.s32BdY_h + _rcMapChip.m_cBlocks.s32BdX_h, m_rcPlayer.sPos.Z);
+                        _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X, m_rcPlayer.sPos.Y + m_rcPlayer.cBlocks.s32BdY_h + _rcMapChip.m_cBlocks.s32BdY_h, m_rcPlayer.sPos.Z);
                     }
                     else if(m_rcPlayer.checkState(1U<<14 | 1U<<10)) {
                         // プレイヤー泳ぎ
                         // 方向を調べて水平方向に置く
                         if (m_rcPlayer.checkState(1U<<8)) { 
-                            _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X + (m_rcPlayer.cBlocks.s32BdX_h + m_rcPlayer.cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
+                            _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X + (m_rcPlayer.cBlocks.s32BdX_h + _rcMapChip.m_cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
                             _rcMapChip.setState(256U);
                         }
                         else {
-                            _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X - (m_rcPlayer.cBlocks.s32BdX_h + m_rcPlayer.cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
+                            _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X - (m_rcPlayer.cBlocks.s32BdX_h + _rcMapChip.m_cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
                             _rcMapChip.resetState(256U);
                         }
                     }

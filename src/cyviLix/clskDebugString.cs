@@ -35,6 +35,10 @@ namespace cyviLix
         public override sealed void  Draw(GameTime cGameTimeI)
         {
             clskMisc.DPC(new Color(m_sColor.R / 255f, m_sColor.G / 255f, m_sColor.B / 255f, m_f32Alpha / 255));
+            for (int i = 0; i < m_cMessage.Length; i++)
+            {
+                clskMisc.DP(m_s32x, m_s32y + i, m_cMessage[i]);
+            }
             base.Draw(cGameTimeI);
         }
 

@@ -298,9 +298,9 @@ namespace cyviLix
             {
                 for (int i = 0; i < args.Length; i++)
                 {
-                    format = format.Replace("{" + i.ToString() + "}", args[i].ToString());
+                    format = format.Replace("{" + i.ToString() + "}", Convert.ToString(args[i]));
                 }
-                Console.Write("■■■■SUPER ASSERT■■■■ [0x{0}]\n" + format + "\r\n", Convert.ToString(u32UniI, 16));
+                Console.Write("■■■■SUPER ASSERT■■■■ [0x{0}]\n{1}\r\n", Convert.ToString(u32UniI, 16), format);
             }
         }
 
@@ -311,9 +311,9 @@ namespace cyviLix
             {
                 for (int i = 0; i < args.Length; i++)
                 {
-                    format = format.Replace("{" + i.ToString() + "}", args[i].ToString());
+                    format = format.Replace("{" + i.ToString() + "}", Convert.ToString(args[i]));
                 }
-                Console.Write("□□□□SUPER WARNING□□□□ [0x{0}]\n" + format + "\r\n", Convert.ToString(u32UniI, 16));
+                Console.Write("□□□□SUPER WARNING□□□□ [0x{0}]\n{1}\r\n", Convert.ToString(u32UniI, 16), format);
             }
         }
 

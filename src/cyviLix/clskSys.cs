@@ -35,6 +35,7 @@ namespace cyviLix
 			t_s32Width_h = t_s32Width >> 1;
 			t_s32Height = m_cGraphics.PreferredBackBufferHeight;
 			t_s32Height_h = t_s32Height >> 1;
+			f32SafeArea = m_f32SafeAreaPer;
 
 			var lang = System.Globalization.CultureInfo.CurrentCulture.Name;
 			if(lang != "ja-JP"){

@@ -44,6 +44,8 @@ namespace cyviLix
       public void update()
       {
          m_cKeyBoard.update();
+         m_sMouseState_old = m_sMouseState;
+         m_sMouseState = Mouse.GetState();
          m_s32PadNum = 0;
          m_cActivePad.clear();
 

@@ -68,11 +68,12 @@ namespace aVoxelAct.Tests
         }
 
         [Fact]
-        public void StringEqualsComparesWholeTextsAndZenkakuReadsShiftJis()
+        public void StringEqualsAndLastIndexOfSeeTheWholeTextAndZenkakuReadsShiftJis()
         {
             StringBuilder cL = new StringBuilder("abc"), cLonger = new StringBuilder("abcdef"), cSame = new StringBuilder("abc");
             Assert.False(clskString.equals(ref cL, ref cLonger));
             Assert.True(clskString.equals(ref cL, ref cSame));
+            Assert.Equal(0, clskString.lastIndexOf(ref cL, 'a', 2));
             Assert.False(clskString.isZenkaku("abc"));
             Assert.True(clskString.isZenkaku("aあ"));
         }

@@ -1,4 +1,6 @@
 using cyviLix;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace aVoxelAct.Tests
@@ -52,6 +54,25 @@ namespace aVoxelAct.Tests
 
             Assert.Equal(clskPad.P_A | clskPad.P_B, cMerge.u32Beta);
             Assert.Equal(new Microsoft.Xna.Framework.Vector2(0.5f, -1), cMerge.sL1);
+        }
+    }
+
+    [Collection("game")]
+    public class MouseTests
+    {
+        private readonly GameHarness h;
+
+        public MouseTests(GameHarness cHarness)
+        {
+            h = cHarness;
+        }
+
+        [Fact]
+        public void EachFrameReadsTheMouse()
+        {
+            h.invoke(() => Mouse.SetPosition(12, 34));
+            h.step();
+            Assert.Equal(new Point(12, 34), clskPeripheral.RS().sMouseState.Position);
         }
     }
 }

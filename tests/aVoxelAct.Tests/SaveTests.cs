@@ -72,6 +72,18 @@ namespace aVoxelAct.Tests
         }
 
         [Fact]
+        public void ABrokenSaveCountsAsNone()
+        {
+            string cSave = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SavedGames", clsStorage.m_ocContainerName, clsStorage.m_ocFileName);
+            Directory.CreateDirectory(Path.GetDirectoryName(cSave));
+            File.WriteAllText(cSave, "<?xml version=\"1.0\"?>\n<stcSaveLoadData><m_s32Sc");   // cut off while written
+            h.toTitle(false);
+            Assert.False(clsStorage.RS().bLoaded);
+            Assert.False(clsStorage.RS().bExistFile);
+            Assert.False(clsStorage.RS().bShouldStop);
+        }
+
+        [Fact]
         public void StoppedStorageShowsAutoSaveDisabled()
         {
             h.invoke(() => clsStorage.RS().Join());   // what the game's end does: the thread ends, saving is off

@@ -1,6 +1,5 @@
-// The bright parts: the 13-tap 5x5 blur (its weights add up to about 4.7 on white) above 4.0, so only near-white
-// areas go on, scaled by the key g_fMiddleGray down to the strength the bloom and star passes (which add up to
-// gains of about a hundred) expect.
+// The bright parts: the 13-tap 5x5 blur (its weights add up to 1) above 0.85, so only near-white areas go on,
+// scaled by the key g_fMiddleGray and by 100 up to the strength the bloom and star passes expect.
 uniform sampler2D gTexture0;
 uniform vec4 g_avSampleOffsets[16];
 uniform vec4 g_avSampleWeights[16];
@@ -12,5 +11,5 @@ void main()
     vec3 sum = vec3(0.0);
     for (int i = 0; i < 13; i++)
         sum += texture2D(gTexture0, vUV + g_avSampleOffsets[i].xy).rgb * g_avSampleWeights[i].rgb;
-    gl_FragColor = vec4(max(sum - 4.0, 0.0) * g_fMiddleGray.x, 1.0);
+    gl_FragColor = vec4(max(sum - 0.85, 0.0) * g_fMiddleGray.x * 100.0, 1.0);
 }
