@@ -41,6 +41,17 @@ namespace aVoxelAct.Tests
         }
 
         [Fact]
+        public void AJumpRaisesThirtyDustParticles()
+        {
+            clsParticleMgr cParticles = clsParticleMgr.RS();
+            h.stepUntil(() => cParticles.s32ActiveParticleObjects == 0, 400);
+            h.press(Buttons.A);
+            h.step();
+            Assert.Equal(30, cParticles.s32ActiveParticleObjects);
+            h.leaveGame();
+        }
+
+        [Fact]
         public void SkillChestGivesTheDoubleJumpShownOnThePauseSkillPage()
         {
             h.holdUntil(LEFT, () => p.sPos.X <= -32, 60);
