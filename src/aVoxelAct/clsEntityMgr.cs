@@ -127,10 +127,12 @@ namespace aVoxelAct
             }
         }
 
+        private static readonly DepthStencilState t_cDepthStencilState_RT = new DepthStencilState(){ DepthBufferEnable = false, DepthBufferFunction = CompareFunction.Always };
+
         public void render_RT()
         {
             //depth情報はいらない
-            m_rcGraphicsDevice.DepthStencilState = new DepthStencilState(){ DepthBufferEnable = false, DepthBufferFunction = CompareFunction.Always };
+            m_rcGraphicsDevice.DepthStencilState = t_cDepthStencilState_RT;
 
             foreach(var _clsObj in m_ObjectList)
             {
@@ -138,8 +140,8 @@ namespace aVoxelAct
             }
             
             // Depth state is restored after the loop so that later drawing gets the default depth
-            // test again.
-            m_rcGraphicsDevice.DepthStencilState = new DepthStencilState(){ DepthBufferFunction = CompareFunction.LessEqual };
+            // test (LessEqual) again.
+            m_rcGraphicsDevice.DepthStencilState = DepthStencilState.Default;
         }        
 
        #endregion
