@@ -27,10 +27,12 @@ namespace aVoxelAct.Tests
 
         private static clsSeqMgr cSeq { get { return clsSeqMgr.RS(); } }
 
+        /// <summary>The save file in the storage stand-in's folder.</summary>
+        private static string cSave { get { return Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SavedGames", clsStorage.m_ocContainerName, clsStorage.m_ocFileName); } }
+
         /// <summary>Plays to the check point, which saves, and goes back to the title.</summary>
         private void saveAtTheCheckPoint()
         {
-            string cSave = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SavedGames", clsStorage.m_ocContainerName, clsStorage.m_ocFileName);
             h.startGame();
             h.holdUntil(Buttons.LeftThumbstickRight, () => clsPlayer.RS().sPos_checkPoint_0.X == 64, 60);
             h.stepUntil(() => File.Exists(cSave), 300);
@@ -74,7 +76,6 @@ namespace aVoxelAct.Tests
         [Fact]
         public void ABrokenSaveCountsAsNone()
         {
-            string cSave = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SavedGames", clsStorage.m_ocContainerName, clsStorage.m_ocFileName);
             Directory.CreateDirectory(Path.GetDirectoryName(cSave));
             File.WriteAllText(cSave, "<?xml version=\"1.0\"?>\n<stcSaveLoadData><m_s32Sc");   // cut off while written
             h.toTitle(false);
