@@ -384,7 +384,7 @@ namespace aVoxelAct
 
 			m_sPos.Z = 0;
 			float f32Vel2 = m_f32Elapsed1_update * f32Vel;
-			if( m_rcPeripheral.cPadM.beta( 4 ) == true && checkSkill( 0x10 ) )
+			if( m_rcPeripheral.cPadM.beta( clskPad.P_X ) == true && checkSkill( KL___B_DASH ) )
 			{
 				setState( ST___B_DASH );
 
@@ -447,7 +447,7 @@ namespace aVoxelAct
 				m_sPos.X = m_sPos_old.X;
 				m_sPos.X += sSt.X * f32Vel2 * .5f * m_f32Mirror;
 
-				if( checkState( 0x40 ) == true )
+				if( checkState( ST___GRIP ) == true )
 				{
 					m_f32Rad_y = cyviLix.clskMath.rad_90;
 					resetState( ST___RIGHT_DIR ); // 左右入力フラグ
@@ -456,7 +456,7 @@ namespace aVoxelAct
 
 			if( checkState( ST___RIGHT_DIR ) == true )
 				 	m_f32Rad_y = cyviLix.clskMath.LinearIpoEulerRad( m_f32Rad_y, 0         , m_of32Param_MeleeSec * m_f32Elapsed1_update ); // 方向転換
-			else	m_f32Rad_y = cyviLix.clskMath.LinearIpoEulerRad( m_f32Rad_y, 3.1415927f, m_of32Param_MeleeSec * m_f32Elapsed1_update ); // 方向転換
+			else	m_f32Rad_y = cyviLix.clskMath.LinearIpoEulerRad( m_f32Rad_y, cyviLix.clskMath.rad_180, m_of32Param_MeleeSec * m_f32Elapsed1_update ); // 方向転換
 		}
 
 
@@ -469,8 +469,8 @@ namespace aVoxelAct
 		/// </summary>
 		private void hold()
 		{
-			if( m_rcPeripheral.cPadM.trig( 8 ) == false ) return;
-			if( checkSkill( 0x80 ) == false ) return;
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_Y ) == false ) return;
+			if( checkSkill( KL___HOLD ) == false ) return;
 
 			if( checkState( ST___HOLDING ) == false )
 			{
@@ -501,19 +501,19 @@ namespace aVoxelAct
 		/// </summary>
 		private void melee()
 		{
-			if( m_rcPeripheral.cPadM.trig( 2 ) == false ) return;
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_B ) == false ) return;
 
-			if( (true == m_rcPeripheral.cPadM.beta( 33554432 )) && checkSkill( 0x08  ) )
+			if( (true == m_rcPeripheral.cPadM.beta( clskPad.P_A1_DOWN )) && checkSkill( KL___JITANDA ) )
 			{
-				if( checkState( 0x10 ) == false )
+				if( checkState( ST___JITANDA ) == false )
 				{
 					setState( 0x30 ); // ティロリロリロン
 					m_f32MotionSec = 0;
 				}
 			}
-			else if( checkSkill( 0x02 ) )
+			else if( checkSkill( KL___MELEE ) )
 			{
-				if( checkState( 0x04 ) == false )
+				if( checkState( ST___MELEE ) == false )
 				{
 					setState( 0x0C ); // ヒャッハー
 					m_f32MotionSec = 0;
@@ -574,7 +574,7 @@ namespace aVoxelAct
 
 
 
-			if( m_rcPeripheral.cPadM.beta( 1 ) == true )
+			if( m_rcPeripheral.cPadM.beta( clskPad.P_A ) == true )
 			{
 				if( m_sVel.Y < m_of32Param_JetPackVelY_limit )
 					m_sVel.Y += m_of32Param_JetPackVelY;
@@ -637,7 +637,7 @@ namespace aVoxelAct
 			if( checkState( ST___JET_PACK ) == true )
 				return;
 
-			if( m_rcPeripheral.cPadM.trig( 1 ) == false ) return;
+			if( m_rcPeripheral.cPadM.trig( clskPad.P_A ) == false ) return;
 			if( checkState( ST___GET ) == true ) return;
 
 
@@ -654,7 +654,7 @@ namespace aVoxelAct
 				resetState( ST___2JUMP );
 				m_rcSoundMgr.play( "se_jump_1" );
 			}
-			else if( checkState( ST___2JUMP ) == false && checkSkill( 0x40 ) == true  ) // 初回 2段目
+			else if( checkState( ST___2JUMP ) == false && checkSkill( KL___2JUMP ) == true  ) // 初回 2段目
 			{
 				setState( ST___2JUMP );
 				if( m_sVel.Y < f32Vel ) m_sVel.Y = 0;
@@ -669,7 +669,7 @@ namespace aVoxelAct
 
 
 			if( checkState( ST___B_DASH ) == true )
-				m_sVel.Y += (float)Math.Abs( m_sVel.X ) * m_of32Param_HoldSec;
+				m_sVel.Y += Math.Abs( m_sVel.X ) * m_of32Param_HoldSec;
 
 
 
@@ -859,7 +859,7 @@ namespace aVoxelAct
 					if( checkState( 0x224616 ) == false )
 						m_sMatrix_rot = Matrix.CreateRotationZ( m_rcSys.f32GameCnt * m_of32Param_AirRotZ * m_f32Elapsed1_update )
 						              * Matrix.CreateRotationY( m_f32Rad_y );
-					else if( checkState( 0x80 ) == true )
+					else if( checkState( ST___GRIP_HANG ) == true )
 						m_sMatrix_rot =   Matrix.CreateRotationZ( cyviLix.clskMath.rad_90 )
 						               *  Matrix.CreateRotationY( cyviLix.clskMath.rad_180 + m_f32Rad_y );
 					else
@@ -963,7 +963,7 @@ namespace aVoxelAct
 
 
 
-			if( checkSkill( 0x04 ) == true  ) m_f32Hp -= m_of32Param_damage_half;
+			if( checkSkill( KL___HEART ) == true  ) m_f32Hp -= m_of32Param_damage_half;
 			else                              m_f32Hp -= m_of32Param_damage_one;
 
 
@@ -1014,7 +1014,7 @@ namespace aVoxelAct
 		/// </summary>
 		private void setKabe()
 		{
-			if( checkSkill( 0x20 ) == false ) return;
+			if( checkSkill( KL___KABE ) == false ) return;
 
 
 
@@ -1043,7 +1043,7 @@ namespace aVoxelAct
 		private void colli()
 		{
 			resetState( 0x4102C2 );
-			clsBlocks  cBlocks = m_cBlocks[0];
+			clsBlocks  cBlocks = m_cBlocks[ (int)enmMotionNo.MN___WALK0 ];
 
 
 
@@ -1076,9 +1076,9 @@ namespace aVoxelAct
 					// 乗れるかどうか手前に判断フラグがあって
 					bool e = true;
 
-					if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___DAMAGE) )
+					if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_U) )
 					{
-						if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___JET_PACK ))  )
+						if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ))  )
 						{
 							e = false;
 						}
@@ -1091,7 +1091,7 @@ namespace aVoxelAct
 
 						// 下から上に跳ねる処理
 						m_sPos.Y = rcMapChip.m_sPos.Y + ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
-						if( m_rcPeripheral.cPadM.beta( 1 ) == true  )
+						if( m_rcPeripheral.cPadM.beta( clskPad.P_A ) == true  )
 								 m_sVel.Y = m_of32Param_ObjJumpVelY_big;
 						else	 m_sVel.Y = m_of32Param_ObjJumpVelY;
 						m_rcPeripheral.setVibLR( 7, 1.0f );
@@ -1106,30 +1106,30 @@ namespace aVoxelAct
 
 						m_rcSoundMgr.play("se_jumpdai_0");
 					}
-					else if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___HOLD ) )
+					else if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___HEAD_DEAD ) )
 					{
 						e = false;
 
 						m_sPos.Y = rcMapChip.m_sPos.Y + ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
 						m_rcWorldEditorMgr.changeMapChip( rcMapChip, true, cyviLix.clskMisc.enmDir.DIR___DOWN );
-						if( m_rcPeripheral.cPadM.beta( 1 ) == true )
+						if( m_rcPeripheral.cPadM.beta( clskPad.P_A ) == true )
 								 m_sVel.Y = m_of32Param_ObjHeadDeadVelY_big;
 						else     m_sVel.Y = m_of32Param_ObjHeadDeadVelY;
 						m_rcPeripheral.setVibLR( 7, 1.0f );
 						resetState( ST___2JUMP );
 					}
-					else if( true == checkState( 0x20 )
+					else if( true == checkState( ST___JITANDA_COLLI )
 						  && enmMotionNo.MN___JITANDA1 == m_eMotionNo
 					)
 					{
 						m_rcWorldEditorMgr.changeMapChip( rcMapChip, true, cyviLix.clskMisc.enmDir.DIR___DOWN );
-						resetState( 0x20 );
+						resetState( ST___JITANDA_COLLI );
 					}
 					else if( clsBlockInfo.enmBlockType.BT___OBJ_BOX_FREEZER_0 == rcMapChip.m_orcBlockInfo.m_oeBlockType )
 					{
 						setState( ST___FREEZE );
 					}
-					else if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___JET_PACK ) && 0 < m_f32RainbowSec )
+					else if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ) && 0 < m_f32RainbowSec )
 					{
 						setDamage( rcMapChip );
 					}
@@ -1146,7 +1146,7 @@ namespace aVoxelAct
 						// 下から上に跨る
 						m_sPos.Y = rcMapChip.m_sPos.Y + ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
 						m_sVel.Y = 0;
-						if( checkState_old( 0x02 ) == false )
+						if( checkState_old( ST___GROUND ) == false )
 						{
 							m_rcParticleMgr.add(
 							    clsParticleMgr.enmType.TP___JUMP
@@ -1156,7 +1156,7 @@ namespace aVoxelAct
 							);
 							m_rcSoundMgr.play( "se_land_0" );
 						}
-						setState( 0x02 );
+						setState( ST___GROUND );
 						resetState( ST___2JUMP );
 					}
 				}
@@ -1181,9 +1181,9 @@ namespace aVoxelAct
 					{
 						bool e = true;
 
-						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___PUT ) )
+						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ) )
 						{
-							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___JET_PACK ))  )
+							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ))  )
 							{
 								e = false;
 							}
@@ -1198,12 +1198,12 @@ namespace aVoxelAct
 						}
 					}
 				}
-				else if( true == checkState_old( 0x40 ) && ( false == m_rcWorldEditorMgr.checkColliMapChip_visible_render(
+				else if( true == checkState_old( ST___GRIP ) && ( false == m_rcWorldEditorMgr.checkColliMapChip_visible_render(
 					    ref vB
 					  , cBlocks.s32BdX_h - 2
 					  , (float)cBlocks.s32BdY_h
 					  , out rcMapChip
-					  , 0x100
+					  , clsBlockInfo.BS___GRIP
 					  )
 				  )
 				)
@@ -1240,9 +1240,9 @@ namespace aVoxelAct
 					{
 						bool e = true;
 
-						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___PUT ) )
+						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ) )
 						{
-							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___JET_PACK )) ) 
+							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY )) ) 
 							{
 								e = false;
 							}
@@ -1257,7 +1257,7 @@ namespace aVoxelAct
 
 							// 当たった時の処理
 							if( m_sPos_old.X < v.X
-							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___HOLD_GET ) == true
+							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
 							 && false == checkState( 0x202 ) // ループ中止
 							)
@@ -1285,9 +1285,9 @@ namespace aVoxelAct
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
 					{
 						bool e = true;
-						if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___PUT ))
+						if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ))
 						{
-							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___JET_PACK ) ))
+							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ) ))
 								e = false;
 							setDamage( rcMapChip );
 						}
@@ -1298,7 +1298,7 @@ namespace aVoxelAct
 
 							// 当たった時の処理
 							if( v.X < m_sPos_old.X
-							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___HOLD_GET ) == true
+							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
 							 && false == checkState( 0x202 ) // ループ中止
 							)
@@ -1324,7 +1324,7 @@ namespace aVoxelAct
 				&&  ( false == m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) )
 				)
 				{
-					 if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___PUT ) )
+					 if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ) )
 					{
 						setDamage( rcMapChip );
 					}
@@ -1353,16 +1353,16 @@ namespace aVoxelAct
 				&&  ( false == m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) )
 				)
 				{
-					if( checkState( ST___HOLD_COLLI ) == true && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, ST___HOLDING ) )
+					if( checkState( ST___HOLD_COLLI ) == true && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___HOLD ) )
 					{
 						resetState( ST___HOLD_COLLI );
 						setState( ST___HOLD_GET );
 						rcMapChip.setState( ST___HOLD );
 					}
-					else if( checkState( 0x08 ) == true )
+					else if( checkState( ST___MELEE_COLLI ) == true )
 					{
 						m_rcWorldEditorMgr.changeMapChip( rcMapChip, true, m_eDir );
-						resetState( 0x08 );
+						resetState( ST___MELEE_COLLI );
 					}
 				}
 			}
@@ -1376,30 +1376,30 @@ namespace aVoxelAct
 				   , (float)cBlocks.s32BdX_h
 				   , (float)cBlocks.s32BdY_h
 				   , out rcMapChip
-				   , 0x100 )
+				   , clsBlockInfo.BS___GRIP )
 			)
 			{
 				resetState( ST___2JUMP );
 
 				if( clsBlockInfo.enmBlockType.BT___OBJ_ROPE_X_0 == rcMapChip.m_orcBlockInfo.m_oeBlockType )
 				{
-					if( m_rcPeripheral.cPadM.beta( 33554432 ) == false || m_rcPeripheral.cPadM.beta( 201326592 ) == true )
+					if( m_rcPeripheral.cPadM.beta( clskPad.P_A1_DOWN ) == false || m_rcPeripheral.cPadM.beta( 201326592 ) == true )
 					{
 						m_sPos.Y = rcMapChip.m_sPos.Y - 5;
-						setState( 0x80 );
+						setState( ST___GRIP_HANG );
 						m_sVel.Y = 0;
-						setState( 0x02 );
+						setState( ST___GROUND );
 						if( checkState_old( 0xC0 ) == false )
 							m_rcSoundMgr.play( "se_grip_0" );
 					}
 				}
 				else
 				{
-					setState( 0x40 );
+					setState( ST___GRIP );
 					if( clsBlockInfo.enmBlockType.BT___OBJ_ROPE_Y_0 == rcMapChip.m_orcBlockInfo.m_oeBlockType )
 						m_sPos.X = rcMapChip.m_sPos.X;
 					m_sVel.Y = 0;
-					setState( 0x02 );
+					setState( ST___GROUND );
 					if( checkState_old( 0xC0 ) == false )
 						m_rcSoundMgr.play( "se_grip_0" );
 				}
@@ -1416,7 +1416,7 @@ namespace aVoxelAct
 				  , (float)cBlocks.s32BdX_h
 				  , (float)cBlocks.s32BdY_h
 				  , out rcMapChip
-				  , ST___WATER ) )
+				  , clsBlockInfo.BS___WATER ) )
 				{
 					setWater();
 				}
@@ -1456,7 +1456,7 @@ namespace aVoxelAct
 
 
 			// schedule 1st
-			if( checkState( 0x02 ) == false && checkState( 0x14 ) == false )
+			if( checkState( ST___GROUND ) == false && checkState( 0x14 ) == false )
 				m_eMotionNo = enmMotionNo.MN___WALK0;
 			//schedule 2nd
 			if( checkState( ST___DAMAGE ) == true && m_of32Param_damageAnimSec < m_f32DamageSec  )  // モーションでなくダメージフラグ自体に
@@ -1475,10 +1475,10 @@ namespace aVoxelAct
 				m_rcMapChip_gotItem.m_sPos.Y = m_sPos.Y + m_cBlocks[ (int)m_eMotionNo ].s32BdY_h + m_rcMapChip_gotItem.m_cBlocks.s32BdY_h;
 				m_rcMapChip_gotItem.updateWorldMatrix();
 				float of32GetSec = m_of32Param_GetSec;
-				if( (int)m_rcMapChip_gotItem.m_orcBlockInfo.m_oeBlockType < 99999 ) of32GetSec = m_of32Param_GetSecL;
+				if( m_rcMapChip_gotItem.m_orcBlockInfo.m_oeBlockType < clsBlockInfo.enmBlockType.BT___MANUAL_START ) of32GetSec = m_of32Param_GetSecL;
 				if( of32GetSec < m_f32MotionSec )
 				{
-					if( m_rcPeripheral.cPadM.trig( 1 ) )
+					if( m_rcPeripheral.cPadM.trig( clskPad.P_A ) )
 					{
 						m_eMotionNo = enmMotionNo.MN___WALK0;
 						resetState( ST___GET );
@@ -1500,7 +1500,7 @@ namespace aVoxelAct
 			}
 
 			//schedule 4th
-			else if( checkState( 0x04 ) == true )
+			else if( checkState( ST___MELEE ) == true )
 			{
 				if( m_eMotionNo != enmMotionNo.MN___MELEE0 && m_eMotionNo != enmMotionNo.MN___KICK0 )
 				{
@@ -1521,7 +1521,7 @@ namespace aVoxelAct
 					resetState( 0x0C );
 				}
 			}
-			else if( checkState( 0x10 ) == true )
+			else if( checkState( ST___JITANDA ) == true )
 			{
 				if( m_eMotionNo != enmMotionNo.MN___JITANDA0 && m_eMotionNo != enmMotionNo.MN___JITANDA1 ) 
 				{
@@ -1599,7 +1599,7 @@ namespace aVoxelAct
 				m_eMotionNo = enmMotionNo.MN___JET_PACK0;
 			}
 
-			else if( checkState( 0x02 ) == true )
+			else if( checkState( ST___GROUND ) == true )
 			{
 				if( m_eMotionNo != enmMotionNo.MN___WALK0 && m_eMotionNo != enmMotionNo.MN___WALK1 ) 
 					m_eMotionNo = enmMotionNo.MN___WALK0;
