@@ -321,7 +321,7 @@ namespace aVoxelAct
 
 
 
-			m_sVel.X = m_of32Param_JitandaSec;
+			m_sVel.X = 0.1f;
 			m_sVel.Y = m_of32Param_StartVelY;
 
 
@@ -551,12 +551,12 @@ namespace aVoxelAct
 
 
 
-			Vector2  vecS = Vector2.Zero;
-			cyviLix.clskMisc.get3d2Screen2d( ref m_sPos, ref vecS );
+			Vector2  sPos_screen = Vector2.Zero;
+			cyviLix.clskMisc.get3d2Screen2d( ref m_sPos, ref sPos_screen );
 			cyviLix.clskMisc.GPC( Color.Red );
 			cyviLix.clskMisc.GPR( cyviLix.clskMath.rad_90 );
-			int s32X = ( (int)vecS.X      ) +60;
-			int s32Y = ( (int)vecS.Y      ) -40;
+			int s32X = ( (int)sPos_screen.X      ) +60;
+			int s32Y = ( (int)sPos_screen.Y      ) -40;
 			cyviLix.clskMisc.GP2( s32X, s32Y, "{0:0.0}", m_f32RainbowSec );
 			cyviLix.clskMisc.GPR( 0 );
 		}
@@ -580,7 +580,7 @@ namespace aVoxelAct
 					m_sVel.Y += m_of32Param_JetPackVelY;
 
 				if( ( m_rcSys.s32GameCnt & 2 ) == 0 ) m_rcSoundMgr.play( "se_jetpack_0" );
-				m_rcPeripheral.setVibLR( 1, m_of32Param_MeleeSec );
+				m_rcPeripheral.setVibLR( 1, 0.15f );
 			}
 
 
@@ -605,13 +605,13 @@ namespace aVoxelAct
 			}
 
 
-			Vector2  vecS = Vector2.Zero;
-			cyviLix.clskMisc.get3d2Screen2d( ref m_sPos, ref vecS );
+			Vector2  sPos_screen = Vector2.Zero;
+			cyviLix.clskMisc.get3d2Screen2d( ref m_sPos, ref sPos_screen );
 			if( 2.0f < m_f32JetPackSec ) cyviLix.clskMisc.GPC( Color.Green );
 			else cyviLix.clskMisc.GPC( Color.Red );
 			cyviLix.clskMisc.GPR( -cyviLix.clskMath.rad_90 );
-			int s32X = ( (int)vecS.X      ) -70;
-			int s32Y = ( (int)vecS.Y      ) +40;
+			int s32X = ( (int)sPos_screen.X      ) -70;
+			int s32Y = ( (int)sPos_screen.Y      ) +40;
 			cyviLix.clskMisc.GP2( s32X, s32Y, "{0:0.0}", m_f32JetPackSec );
 			cyviLix.clskMisc.GPR( 0 );
 
@@ -669,7 +669,7 @@ namespace aVoxelAct
 
 
 			if( checkState( ST___B_DASH ) == true )
-				m_sVel.Y += Math.Abs( m_sVel.X ) * m_of32Param_HoldSec;
+				m_sVel.Y += Math.Abs( m_sVel.X ) * 0.2f;
 
 
 
@@ -695,7 +695,7 @@ namespace aVoxelAct
 
 			if( checkState( ST___WATER ) == false )
 					cyviLix.clskMisc.limitMin( ref m_sVel.Y, -20); // 落ちる速さ調整
-			else	cyviLix.clskMisc.limit   ( ref m_sVel.Y, -2, POMP_OFFSET_Y ); // 水中は限界速度以下にとどまる
+			else	cyviLix.clskMisc.limit   ( ref m_sVel.Y, -2, 20 ); // 水中は限界速度以下にとどまる
 		}
 
 
@@ -884,11 +884,11 @@ namespace aVoxelAct
 							restart( false );
 						else
 						{
-							string[] a={
+							string[] acStr={
 								  "ゲームオーバー ツヅケル？"
 								, "gameover continue?"
 							};
-							clsGameMgr.RS().cOkNo = new clsPause( a[m_rcSys.s32Language ] );
+							clsGameMgr.RS().cOkNo = new clsPause( acStr[m_rcSys.s32Language ] );
 						}
 					}
 					return;
@@ -923,7 +923,7 @@ namespace aVoxelAct
 		{
 			if( m_f32Hp < m_of32Param_MaxHp )
 			{
-				m_f32Hp += m_f32ElapsedSec_update * m_of32Param_damageVelX;
+				m_f32Hp += m_f32ElapsedSec_update * 10;
 
 				cyviLix.clskMisc.limit( ref m_f32Hp, 0, m_of32Param_MaxHp );
 			}
@@ -1050,21 +1050,21 @@ namespace aVoxelAct
 			// ■■■ 自身と当たっているマップチップ状態との反応処理 ■■■
 
 			clsMapChip  rcMapChip;
-			Vector3  v = m_sPos + m_sVel;
+			Vector3  sPos_next = m_sPos + m_sVel;
 
 
 
 			// MapChip当たり判定
-			if( v.Y < m_sPos_old.Y )
+			if( sPos_next.Y < m_sPos_old.Y )
 			{
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					 m_sPos.X
 					, m_sPos.Y - 2
 					, m_sPos.Z
 				);
 
 				if( true == m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-					     ref vB
+					     ref sPos_check
 					   , cBlocks.s32BdX_h - 2
 					   , (float)cBlocks.s32BdY_h
 					   , out rcMapChip
@@ -1074,20 +1074,20 @@ namespace aVoxelAct
 				)
 				{
 					// 乗れるかどうか手前に判断フラグがあって
-					bool e = true;
+					bool bRide = true;
 
 					if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_U) )
 					{
 						if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ))  )
 						{
-							e = false;
+							bRide = false;
 						}
 
 						setDamage( rcMapChip );
 					}
 					else if( clsBlockInfo.enmBlockType.BT___OBJ_JUMP_0 == rcMapChip.m_orcBlockInfo.m_oeBlockType )
 					{
-						e = false;
+						bRide = false;
 
 						// 下から上に跳ねる処理
 						m_sPos.Y = rcMapChip.m_sPos.Y + ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
@@ -1108,7 +1108,7 @@ namespace aVoxelAct
 					}
 					else if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___HEAD_DEAD ) )
 					{
-						e = false;
+						bRide = false;
 
 						m_sPos.Y = rcMapChip.m_sPos.Y + ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
 						m_rcWorldEditorMgr.changeMapChip( rcMapChip, true, cyviLix.clskMisc.enmDir.DIR___DOWN );
@@ -1136,7 +1136,7 @@ namespace aVoxelAct
 
 
 					// 乗る時の処理
-					if( e == true  )
+					if( bRide == true  )
 					{
 						// 地形が動いたら、そこへ移動のオフセットを足す
 						float of32Offset_x = rcMapChip.m_sPos.X - rcMapChip.m_sPos_old.X;
@@ -1161,16 +1161,16 @@ namespace aVoxelAct
 					}
 				}
 			}
-			else if( m_sPos_old.Y < v.Y )
+			else if( m_sPos_old.Y < sPos_next.Y )
 			{
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					 m_sPos.X
 					, m_sPos.Y + 2
 					, m_sPos.Z
 				);
 
 				if( true == m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-					     ref vB
+					     ref sPos_check
 					   , cBlocks.s32BdX_h - 2
 					   , (float)cBlocks.s32BdY_h
 					   , out rcMapChip
@@ -1179,18 +1179,18 @@ namespace aVoxelAct
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
 					{
-						bool e = true;
+						bool bRide = true;
 
 						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ) )
 						{
 							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ))  )
 							{
-								e = false;
+								bRide = false;
 							}
 							setDamage( rcMapChip );
 						}
 
-						if( e == true  )
+						if( bRide == true  )
 						{
 							m_sPos.Y = rcMapChip.m_sPos.Y - ( rcMapChip.m_cBlocks.s32BdY_h + cBlocks.s32BdY_h );
 							m_sVel.Y = 0;
@@ -1199,7 +1199,7 @@ namespace aVoxelAct
 					}
 				}
 				else if( true == checkState_old( ST___GRIP ) && ( false == m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-					    ref vB
+					    ref sPos_check
 					  , cBlocks.s32BdX_h - 2
 					  , (float)cBlocks.s32BdY_h
 					  , out rcMapChip
@@ -1215,21 +1215,21 @@ namespace aVoxelAct
 
 
 			// ■■■ 自身と当たっているマップチップ状態との反応処理 ■■■
-			v = m_sPos + m_sVel;
+			sPos_next = m_sPos + m_sVel;
 			rcMapChip = null;
 
 
 
-			if( m_sPos_old.X < v.X || m_sPos_old.X == v.X )                                         // Right  // 同時の時、とちらか一回 hit して欲しい
+			if( m_sPos_old.X < sPos_next.X || m_sPos_old.X == sPos_next.X )                                         // Right  // 同時の時、とちらか一回 hit して欲しい
 			{
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					 m_sPos.X + 2
 					,m_sPos.Y
 					,m_sPos.Z
 				);
 
 				if( m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-				 	ref vB
+				 	ref sPos_check
 				  , (float)cBlocks.s32BdX_h
 				  , (float)cBlocks.s32BdY_h - 2
 				  , out rcMapChip
@@ -1238,25 +1238,25 @@ namespace aVoxelAct
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
 					{
-						bool e = true;
+						bool bRide = true;
 
 						if( true == cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ) )
 						{
 							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY )) ) 
 							{
-								e = false;
+								bRide = false;
 							}
 
 							setDamage( rcMapChip );
 						}
 
-						if( e == true  )
+						if( bRide == true  )
 						{
 							m_sPos.X = rcMapChip.m_sPos.X - ( rcMapChip.m_cBlocks.s32BdX_h + cBlocks.s32BdX_h ) -1;
 							m_sVel.X = 0;
 
 							// 当たった時の処理
-							if( m_sPos_old.X < v.X
+							if( m_sPos_old.X < sPos_next.X
 							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
 							 && false == checkState( 0x202 ) // ループ中止
@@ -1266,16 +1266,16 @@ namespace aVoxelAct
 					}
 				}
 			}
-			if( v.X < m_sPos_old.X || m_sPos_old.X == v.X )                                         // Left   // 同時の時、とちらか一回 hit して欲しい
+			if( sPos_next.X < m_sPos_old.X || m_sPos_old.X == sPos_next.X )                                         // Left   // 同時の時、とちらか一回 hit して欲しい
 			{
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					m_sPos.X - 2,
 					m_sPos.Y,
 					m_sPos.Z
 				);
 
 				if( m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-			        ref vB
+			        ref sPos_check
 				  , (float)cBlocks.s32BdX_h
 				  , (float)cBlocks.s32BdY_h - 2
 				  , out rcMapChip
@@ -1284,20 +1284,20 @@ namespace aVoxelAct
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
 					{
-						bool e = true;
+						bool bRide = true;
 						if( cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___DAMAGE_LRD ))
 						{
 							if( (cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY ) ))
-								e = false;
+								bRide = false;
 							setDamage( rcMapChip );
 						}
-						if( e == true  )
+						if( bRide == true  )
 						{
 							m_sPos.X = rcMapChip.m_sPos.X + ( rcMapChip.m_cBlocks.s32BdX_h + cBlocks.s32BdX_h ) +1;
 							m_sVel.X = 0;
 
 							// 当たった時の処理
-							if( v.X < m_sPos_old.X
+							if( sPos_next.X < m_sPos_old.X
 							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
 							 && false == checkState( 0x202 ) // ループ中止
@@ -1310,13 +1310,13 @@ namespace aVoxelAct
 
 			if( null != rcMapChip ) // XY両方ヒットした時は、ブロックが押されたままになっていると思うので、その場合はここで戻す
 			{
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					     m_sPos.X
 					   , m_sPos.Y
 					   , m_sPos.Z
 				);
 				if( m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-					     ref vB
+					     ref sPos_check
 					   , (float)cBlocks.s32BdX_h
 					   , (float)cBlocks.s32BdY_h - 2
 					   , out rcMapChip
@@ -1339,13 +1339,13 @@ namespace aVoxelAct
 				float  f32Dir = 1;
 				if( checkState( ST___RIGHT_DIR ) == false ) f32Dir = -1;
 
-				Vector3  vB=new Vector3(
+				Vector3  sPos_check=new Vector3(
 					     m_sPos.X + 8 * f32Dir
 					   , m_sPos.Y
 					   , m_sPos.Z
 				);
 				if( m_rcWorldEditorMgr.checkColliMapChip_visible_render(
-					     ref vB
+					     ref sPos_check
 					   , (float)cBlocks.s32BdX_h
 					   , (float)cBlocks.s32BdY_h - 2
 					   , out rcMapChip
@@ -1607,7 +1607,7 @@ namespace aVoxelAct
 				float of32XVel = Math.Abs( m_sVel.X );
 				if( checkState( ST___B_DASH ) == true ) of32XVel = 4;
 
-				if( m_of32Param_MaxHp_per <= of32XVel )
+				if( 0.01f <= of32XVel )
 				{ // 遅いときはとことん遅く、速いときはとことん速いのでパラメータは一つで十分
 
 					if( m_of32Param_MeleeSec / of32XVel < m_f32MotionSec  )
@@ -1618,7 +1618,7 @@ namespace aVoxelAct
 				}
 				else
 				{
-					m_f32MotionSec = m_of32Param_damageVelX;
+					m_f32MotionSec = 10;
 				}
 			}
 		}
