@@ -182,8 +182,8 @@ public class clsBlocks
 
 	private void			load(ContentReader input)
 	{
-		int					n			= input.ReadInt32();
-		int					N			= n / clsSetBlock.SizeInBytes;
+		int					s32Size		= input.ReadInt32();
+		int					s32Num		= s32Size / clsSetBlock.SizeInBytes;
 		Vector3				sPos		= new Vector3();
 		Vector3				sScale		= new Vector3();
 		Vector4				sColor		= new Vector4();
@@ -199,7 +199,7 @@ public class clsBlocks
 		m_s32BdY_h						= m_s32BdY >> 1;
 		m_s32BdZ_h						= m_s32BdZ >> 1;
 
-		for(int i=0; i<N; i++)
+		for(int i=0; i<s32Num; i++)
 		{
 			//pos
 			sPos.X						= input.ReadSingle();

@@ -46,7 +46,7 @@ public abstract class clsEntity : clskLikeTask
     public const uint ST___FREEZE            = ST___JET_PACK          *2; //凍ってるからなんも出来ねぇ
     public const uint ST___GET_FIN           = ST___FREEZE            *2; //完全にゲトった
     public const uint ST___INVINCIBLE_DEBUG  = 0x40000000u; //デバッグ用で完全に無敵
-    public const uint ST___FRIEZE            = ST___INVINCIBLE_DEBUG  *2;
+    public const uint ST___FREEZE_DEBUG      = ST___INVINCIBLE_DEBUG  *2;
     
     public const uint KL___NONE   =            0u;
     public const uint KL___MELEE  =            2u;

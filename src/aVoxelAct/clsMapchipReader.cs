@@ -64,22 +64,22 @@ namespace aVoxelAct
 			var _u32Num = input.ReadInt32();
 
             
-            Vector3 v3 = new Vector3();
+            Vector3 _sPos_block = new Vector3();
             for (int _s32=0; _s32<_u32Num ;++_s32)
             {
                 //position
-                v3.X = input.ReadSingle();
-                v3.Y = input.ReadSingle();
-                v3.Z = input.ReadSingle();
+                _sPos_block.X = input.ReadSingle();
+                _sPos_block.Y = input.ReadSingle();
+                _sPos_block.Z = input.ReadSingle();
                 
-                // Each block is three position floats, an int32 block type, a uint32 and an
-                // ambient float.
-                var _type    = (clsBlockInfo.enmBlockType)input.ReadInt32();
-                var _u32Col1 = input.ReadUInt32();
-                var _f32Ambient = input.ReadSingle();
+                // Each block is three position floats, an int32 block type, a uint32 block
+                // state and a float move parameter.
+                var _eBlockType = (clsBlockInfo.enmBlockType)input.ReadInt32();
+                var _u32BlockState = input.ReadUInt32();
+                var _of32MoveParam = input.ReadSingle();
                 
                 _rcMgr.cMapChip_list.Add(new clsMapChip( 
-                    ref v3, _type, _u32Col1, _f32Ambient)
+                    ref _sPos_block, _eBlockType, _u32BlockState, _of32MoveParam)
                  ); 
             }
             

@@ -836,7 +836,7 @@ namespace aVoxelAct
 		/// </summary>
 		override public void update()
 		{
-			if( checkState( ST___FRIEZE ) == true ) return; // デバッグ停止操作
+			if( checkState( ST___FREEZE_DEBUG ) == true ) return; // デバッグ停止操作
 
 			if( checkState( ST___WATER ) == true )
 			{
