@@ -232,8 +232,8 @@ namespace aVoxelAct
         {
             rcMapChip.updateOldState();
 
-            if (!clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, 2048U)) {
-                if (!rcMapChip.checkState(256U)) {
+            if (!clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, clsBlockInfo.BS___X_AXIS)) {
+                if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                     rcMapChip.m_sPos.Y += 1.0f;
                 }
                 else {
@@ -241,7 +241,7 @@ namespace aVoxelAct
                 }
             }
             else {
-                if (!rcMapChip.checkState(256U)) {
+                if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                     rcMapChip.m_sPos.X += 1.0f;
                 }
                 else {
@@ -250,7 +250,7 @@ namespace aVoxelAct
             }
             rcMapChip.m_f32Move += 1.0f;
             if (rcMapChip.m_of32MoveParam < rcMapChip.m_f32Move) { 
-                rcMapChip.xorState(256U);
+                rcMapChip.xorState(clsEntity.ST___RIGHT_DIR);
                 rcMapChip.m_f32Move = 0;
             }
             rcMapChip.updateWorldMatrix();
@@ -259,13 +259,13 @@ namespace aVoxelAct
         private void updateEnemy_chikina(clsMapChip rcMapChip, clsBlockInfo rcBlockInfos, float f32Sp, int s32AnimShift)
         {
             rcMapChip.updateOldState();
-            rcMapChip.resetState(2U);
+            rcMapChip.resetState(clsEntity.ST___GROUND);
 
             rcMapChip.m_cBlocks = rcBlockInfos.m_ocBlocks_anims[(m_rcSys.s32GameCnt >> s32AnimShift) + (rcMapChip.m_s32No >> 1) & 1];
             clsBlocks rcBlocks = rcMapChip.m_cBlocks;
 
             float f32SpX = 0.2f * f32Sp;
-            if (!rcMapChip.checkState(256U)) {
+            if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                 rcMapChip.m_sPos.X -= f32SpX;
             }
             else {
@@ -277,20 +277,20 @@ namespace aVoxelAct
             clsMapChip cColliMapChip;
             Vector3 sTempPos = rcMapChip.m_sPos;
             sTempPos.Y -= 1.0f;
-            if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h - 2.0f, rcBlocks.s32BdY_h, out cColliMapChip, 2U)) {
+            if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h - 2.0f, rcBlocks.s32BdY_h, out cColliMapChip, clsBlockInfo.BS___HIT)) {
                 rcMapChip.m_sPos.Y = cColliMapChip.m_sPos.Y + (cColliMapChip.m_cBlocks.s32BdY_h + rcBlocks.s32BdY_h);
-                rcMapChip.setState(2U);
+                rcMapChip.setState(clsEntity.ST___GROUND);
             }
             else {
-                if (clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, 512U)) {
-                    if (rcMapChip.checkState_old(2U)) {
-                        if (rcMapChip.checkState(256U)) {
+                if (clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, clsBlockInfo.BS___RETURN)) {
+                    if (rcMapChip.checkState_old(clsEntity.ST___GROUND)) {
+                        if (rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                             rcMapChip.m_sPos.X = rcMapChip.m_sPos_old.X - 1.0f;
                         }
                         else {
                             rcMapChip.m_sPos.X = rcMapChip.m_sPos_old.X + 1.0f;
                         }
-                        rcMapChip.xorState(256U);
+                        rcMapChip.xorState(clsEntity.ST___RIGHT_DIR);
                     }
                 }
             }
@@ -301,16 +301,16 @@ namespace aVoxelAct
                 sTempPos.Y = rcMapChip.m_sPos_old.Y;
 
                 sTempPos.X = rcMapChip.m_sPos.X;
-                if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h + 2.0f, rcBlocks.s32BdY_h - 2.0f, out cColliMapChip, 2U)) {
+                if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h + 2.0f, rcBlocks.s32BdY_h - 2.0f, out cColliMapChip, clsBlockInfo.BS___HIT)) {
                     if (cColliMapChip.m_sPos.X <= rcMapChip.m_sPos.X) {
                         // 右に衝突
                         rcMapChip.m_sPos.X = cColliMapChip.m_sPos.X + (cColliMapChip.m_cBlocks.s32BdX_h + rcBlocks.s32BdX_h + 2);
-                        rcMapChip.setState(256U);
+                        rcMapChip.setState(clsEntity.ST___RIGHT_DIR);
                     }
                     else {
                         // 左に衝突
                         rcMapChip.m_sPos.X = cColliMapChip.m_sPos.X - (cColliMapChip.m_cBlocks.s32BdX_h + rcBlocks.s32BdX_h + 2);
-                        rcMapChip.resetState(256U);
+                        rcMapChip.resetState(clsEntity.ST___RIGHT_DIR);
                     }
                 }
             }
@@ -324,8 +324,8 @@ namespace aVoxelAct
             rcMapChip.m_cBlocks = rcBlockInfos.m_ocBlocks_anims[m_rcSys.s32GameCnt >> 3 & 1];
 
             // xor
-            if (!clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, 2048U)) {
-                if (!rcMapChip.checkState(256U)) {
+            if (!clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, clsBlockInfo.BS___X_AXIS)) {
+                if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                     rcMapChip.m_sPos.Y += 1.0f;
                 }
                 else {
@@ -334,7 +334,7 @@ namespace aVoxelAct
                 }
             }
             else {
-                if (!rcMapChip.checkState(256U)) {
+                if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                     rcMapChip.m_sPos.X += 1.0f;
                 }
                 else {
@@ -343,7 +343,7 @@ namespace aVoxelAct
             }
             rcMapChip.m_f32Move += 1.0f;
             if (rcMapChip.m_of32MoveParam < rcMapChip.m_f32Move) {
-                rcMapChip.xorState(256U);
+                rcMapChip.xorState(clsEntity.ST___RIGHT_DIR);
                 rcMapChip.m_f32Move = 0;
             }
             rcMapChip.updateWorldMatrix();
@@ -358,7 +358,7 @@ namespace aVoxelAct
             clsBlocks rcBlocks = rcMapChip.m_cBlocks;
 
             float f32RotZ = 0;
-            if (!rcMapChip.checkState(256U)) {
+            if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                 rcMapChip.m_sPos.X -= 0.1f;
                 f32RotZ = (float)Math.PI * 1.0f;
             }
@@ -370,28 +370,28 @@ namespace aVoxelAct
             Vector3 sTempPos = rcMapChip.m_sPos;
             if (((m_rcSys.s32GameCnt + rcMapChip.m_s32No) & 1) == 0) {
 
-                if (checkColliMapChip_visible_update(ref sTempPos, rcBlocks.s32BdX_h + -5.0f, rcBlocks.s32BdY_h, out cColliMapChip, 1U << 16)) {
+                if (checkColliMapChip_visible_update(ref sTempPos, rcBlocks.s32BdX_h + -5.0f, rcBlocks.s32BdY_h, out cColliMapChip, clsBlockInfo.BS___WATER)) {
                     rcMapChip.m_f32Move = 0;
-                    if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h, rcBlocks.s32BdY_h, out cColliMapChip, 2U, 1024U)) {
+                    if (checkColliMapChip_visible_update(rcMapChip, ref sTempPos, rcBlocks.s32BdX_h, rcBlocks.s32BdY_h, out cColliMapChip, clsBlockInfo.BS___HIT, clsEntity.ST___HOLD)) {
                         if (cColliMapChip.m_sPos.X <= rcMapChip.m_sPos.X) {
                             // 右に衝突
                             rcMapChip.m_sPos.X = cColliMapChip.m_sPos.X + (cColliMapChip.m_cBlocks.s32BdX_h + rcBlocks.s32BdX_h);
-                            rcMapChip.setState(256U);
+                            rcMapChip.setState(clsEntity.ST___RIGHT_DIR);
                         }
                         else {
                             // 左に衝突
                             rcMapChip.m_sPos.X = cColliMapChip.m_sPos.X - (cColliMapChip.m_cBlocks.s32BdX_h + rcBlocks.s32BdX_h);
-                            rcMapChip.resetState(256U);
+                            rcMapChip.resetState(clsEntity.ST___RIGHT_DIR);
                         }
                     }
                 }
                 else {
-                    if (!rcMapChip.checkState(256U)) {
-                        rcMapChip.setState(256U);
+                    if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
+                        rcMapChip.setState(clsEntity.ST___RIGHT_DIR);
                         rcMapChip.m_sPos.X += 2.0f;
                     }
                     else {
-                        rcMapChip.resetState(256U);
+                        rcMapChip.resetState(clsEntity.ST___RIGHT_DIR);
                         rcMapChip.m_sPos.X -= 2.0f;
                     }
                     if (rcMapChip.m_bVisible_render) {
@@ -557,7 +557,7 @@ namespace aVoxelAct
             }
 
             //! 20130730
-            if (clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, 1U << 22)) {
+            if (clskMisc.checkBit_b(rcBlockInfos.m_ou32BlockState, clsBlockInfo.BS___ADD_FIRE)) {
                 // 一定の周期で球体を召喚 (物理演算とか面倒なので出現して、そのまま停止して消滅させる)
                 if (((m_rcSys.s32GameCnt + (rcMapChip.m_s32No << 2)) & 127) == 0) {
                     m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___OBJ_FIRE_BALL_0));
@@ -640,36 +640,36 @@ namespace aVoxelAct
                 clsMapChip _rcMapChip = _m_cMapChip_list_active_update[i];
                 clsBlockInfo _rcBlockInfo = _rcMapChip.m_orcBlockInfo;
 
-                if (_rcMapChip.checkState(1U<<10)) {
+                if (_rcMapChip.checkState(clsEntity.ST___HOLD)) {
                     // プレイヤーを持っているぜ！
                     
                     // プレイヤーが同じMapChipを持ってるか
-                    if(m_rcPlayer.checkState(1U<<13)) {
+                    if(m_rcPlayer.checkState(clsEntity.ST___HOLDING)) {
                         // プレイヤー立ち
                         _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X, m_rcPlayer.sPos.Y + m_rcPlayer.cBlocks.s32BdY_h + _rcMapChip.m_cBlocks.s32BdY_h, m_rcPlayer.sPos.Z);
                     }
-                    else if(m_rcPlayer.checkState(1U<<14 | 1U<<10)) {
+                    else if(m_rcPlayer.checkState(clsEntity.ST___PUT | clsEntity.ST___HOLD)) {
                         // プレイヤー泳ぎ
                         // 方向を調べて水平方向に置く
-                        if (m_rcPlayer.checkState(1U<<8)) { 
+                        if (m_rcPlayer.checkState(clsEntity.ST___RIGHT_DIR)) { 
                             _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X + (m_rcPlayer.cBlocks.s32BdX_h + _rcMapChip.m_cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
-                            _rcMapChip.setState(256U);
+                            _rcMapChip.setState(clsEntity.ST___RIGHT_DIR);
                         }
                         else {
                             _rcMapChip.m_sPos = new Vector3(m_rcPlayer.sPos.X - (m_rcPlayer.cBlocks.s32BdX_h + _rcMapChip.m_cBlocks.s32BdX_h + 2), m_rcPlayer.sPos.Y, m_rcPlayer.sPos.Z);
-                            _rcMapChip.resetState(256U);
+                            _rcMapChip.resetState(clsEntity.ST___RIGHT_DIR);
                         }
                     }
                     else {
                         // プレイヤーなし、置く
                         clsMapChip rcMapChip;
-                        if (!this.checkColliMapChip_visible_update(_rcMapChip, ref _rcMapChip.m_sPos, _rcMapChip.m_cBlocks.s32BdX_h, _rcMapChip.m_cBlocks.s32BdY_h, out rcMapChip, 2U)) {
-                            _rcMapChip.resetState(1U<<10);
+                        if (!this.checkColliMapChip_visible_update(_rcMapChip, ref _rcMapChip.m_sPos, _rcMapChip.m_cBlocks.s32BdX_h, _rcMapChip.m_cBlocks.s32BdY_h, out rcMapChip, clsBlockInfo.BS___HIT)) {
+                            _rcMapChip.resetState(clsEntity.ST___HOLD);
                         }
                         else {
                             // ダメ
                             m_f32HoldScale = fHOLD_SCALE_MIN;
-                            m_rcPlayer.setState(1U<<13);
+                            m_rcPlayer.setState(clsEntity.ST___HOLDING);
                         }
                     }
 
@@ -778,10 +778,10 @@ namespace aVoxelAct
                         }
                         default: { 
                             // 通常
-                            if(clskMisc.checkBit_b(_rcBlockInfo.m_ou32BlockState, 1U<<2)) {
+                            if(clskMisc.checkBit_b(_rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___GET)) {
                                 _rcMapChip.m_sWorldMatrix = Matrix.CreateRotationY((m_rcSys.s32GameCnt + (_rcMapChip.m_s32No << 2)) * 0.1f) * Matrix.CreateTranslation(_rcMapChip.m_sPos);
                             }
-                            else if(clskMisc.checkBit_b(_rcBlockInfo.m_ou32BlockState, 1U << 20)) {
+                            else if(clskMisc.checkBit_b(_rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___MANUAL)) {
                                 if ((m_rcSys.s32GameCnt & 31) == 0) {
                                     if (_rcMapChip.m_cBlocks == _rcBlockInfo.m_ocBlocks_anims[0]) {
                                         _rcMapChip.m_cBlocks = _rcBlockInfo.m_ocBlocks_anims[1];
@@ -972,7 +972,7 @@ namespace aVoxelAct
 
         public void changeMapChip(clsMapChip rcMapChip, bool bMelee, clskMisc.enmDir eDir)
         {
-            if (!clskMisc.checkBit_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, 1U<<18)) {
+            if (!clskMisc.checkBit_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___MELEE)) {
                 return;
             }
 
@@ -998,19 +998,19 @@ namespace aVoxelAct
                 break;
             case clsBlockInfo.enmBlockType.BT___OBJ_BOX_1: {
                 m_rcParticleMgr.add(clsParticleMgr.enmType.TP___COPY_BROKEN, ref rcMapChip.m_sPos, rcMapChip.m_cBlocks, eDir);
-                    if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 5)) {
+                    if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_10)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_10));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 6)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_50)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_50));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 7)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_100)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_100));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U<<25)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COG_TAG)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COG_TAG_0));
                     }
-                    else if(clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U<<26)) {
+                    else if(clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_RAINBOW)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_RAINBOW_0));
                     }
                     m_rcPeripheral.setVibLR(5, 1.0f); 
@@ -1019,22 +1019,22 @@ namespace aVoxelAct
                 }
                 break;
             case clsBlockInfo.enmBlockType.BT___OBJ_BOX_CLEAR_0: {
-                if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 5)) {
+                if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_10)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_10));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 6)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_50)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_50));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 7)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COIN_100)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COIN_100));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U<<25)) {
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_COG_TAG)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_COG_TAG_0));
                     }
-                    else if(clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U<<26)) {
+                    else if(clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_RAINBOW)) {
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___ITEM_RAINBOW_0));
                     }
-                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U<<24)) { 
+                    else if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ADD_BOX_FIX)) { 
                         m_cMapChip_list_add.Add(new clsMapChip(ref rcMapChip.m_sPos, clsBlockInfo.enmBlockType.BT___OBJ_BOX_FIX_0));
                     }
                     m_rcPeripheral.setVibLR(5, 1.0f); 
@@ -1051,7 +1051,7 @@ namespace aVoxelAct
                         m_cMapChip_list_kill.Add(rcMapChip);
                     }
                     else {
-                        rcMapChip.xorState(256U);
+                        rcMapChip.xorState(clsEntity.ST___RIGHT_DIR);
                         m_rcSoundMgr.play("se_broken_0");
                     }
                 }
@@ -1072,7 +1072,7 @@ namespace aVoxelAct
                 break;
             default: {
                     if(bMelee) {
-                        if (clskMisc.checkBit_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, 1U << 21)) {
+                        if (clskMisc.checkBit_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ENEMY)) {
                                 m_rcPlayer.s32Score += 5;
                         }
 
@@ -1115,7 +1115,7 @@ namespace aVoxelAct
                     return true;
                 }
             case clsBlockInfo.enmBlockType.BT___ITEM_COIN_100: {
-                    if (!m_rcPlayer.checkState(1U<<17)) { 
+                    if (!m_rcPlayer.checkState(clsEntity.ST___GET)) { 
                         m_rcParticleMgr.add(clsParticleMgr.enmType.TP___COPY_GET, ref rcMapChip.m_sPos, rcMapChip.m_cBlocks, clskMisc.enmDir.DIR___NONE);
                         m_rcPlayer.s32Score += 100;
                         m_rcPlayer.s32Coins += 100;
@@ -1137,7 +1137,7 @@ namespace aVoxelAct
             case clsBlockInfo.enmBlockType.BT___ITEM_ONIGIRI_0: {
                     m_rcParticleMgr.add(clsParticleMgr.enmType.TP___COPY_GET, ref rcMapChip.m_sPos, rcMapChip.m_cBlocks, clskMisc.enmDir.DIR___NONE);
                     m_rcPlayer.s32Score += 100;
-                    m_rcPlayer.f32Hp = 100.0f;
+                    m_rcPlayer.f32Hp = clsPlayer.m_of32Param_MaxHp;
                     m_rcPeripheral.setVibLR(7, 1.0f);
                     m_rcSoundMgr.play("se_getItem_0");
                     m_cMapChip_list_kill.Add(rcMapChip);
@@ -1229,7 +1229,7 @@ namespace aVoxelAct
                     return true;
                 }
             default: {
-                    if (clskMisc.checkBits_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, 1U << 20)) {
+                    if (clskMisc.checkBits_b(rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___MANUAL)) {
                         m_rcParticleMgr.add(clsParticleMgr.enmType.TP___COPY_GET, ref rcMapChip.m_sPos, rcMapChip.m_cBlocks, clskMisc.enmDir.DIR___NONE);
                         m_cMapChip_list_kill.Add(rcMapChip);
                         return true;
@@ -1285,15 +1285,15 @@ namespace aVoxelAct
             for (int i = 0; i < m_s32Visibles_render; ++i) {
                 clsMapChip _rcMapChip = _m_cMapChip_list_active_render[i];
 
-                if (_rcMapChip.checkState(1U << 10)) { 
+                if (_rcMapChip.checkState(clsEntity.ST___HOLD)) { 
                     // プレイヤー所持時は小さくする
                     rcBlocks = _rcMapChip.m_cBlocks;
-                    if (m_rcPlayer.checkState(1U << 10)) {
+                    if (m_rcPlayer.checkState(clsEntity.ST___HOLD)) {
                         if (fHOLD_SCALE_MIN < m_f32HoldScale) {
                             m_f32HoldScale -= 0.06f;
                         }
                     }
-                    else if(m_rcPlayer.checkState(1U << 14)) {
+                    else if(m_rcPlayer.checkState(clsEntity.ST___PUT)) {
                         if (m_f32HoldScale < 1.0f) {
                             m_f32HoldScale += 0.06f;
                         }
@@ -1303,7 +1303,7 @@ namespace aVoxelAct
                     Matrix sTempMat = Matrix.CreateScale(m_f32HoldScale) * _rcMapChip.m_sWorldMatrix;
                     rcBlocks.render(ref sTempMat);
                 }
-                else if (clskMisc.checkBit_b(_rcMapChip.m_orcBlockInfo.m_ou32BlockState, 1U << 17)) {
+                else if (clskMisc.checkBit_b(_rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___ALPHA)) {
                     // 透過する類の物は後で描画する
                     m_cMapChip_list_alpha.Add(_rcMapChip);
                 }
@@ -1405,10 +1405,10 @@ namespace aVoxelAct
         private void gatherActiveInside_def()
         {
             // とりあえずとめたので普通に対応している
-            const float f32opt_update_w = 1.35f;                        // 余分な判定をyureで確保する
-            const float f32opt_update_h = 2.4f;                         // 余分な判定をyureで確保する 横幅で切ってるから調整
-            const float f32opt_render_w = 1.1f;                        // 余分な判定をyureで確保する
-            const float f32opt_render_h = 1.9555556f;
+            const float f32opt_update_w = clsGame1.g_ofClipK_updateX;                        // 余分な判定をyureで確保する
+            const float f32opt_update_h = clsGame1.g_ofClipK_updateY;                        // 余分な判定をyureで確保する 横幅で切ってるから調整
+            const float f32opt_render_w = clsGame1.g_ofClipK_renderX;                       // 余分な判定をyureで確保する
+            const float f32opt_render_h = clsGame1.g_ofClipK_renderY;
 
             clsBlockInfo rcBlockInfo;
             float f32w, f32h;
@@ -1416,7 +1416,7 @@ namespace aVoxelAct
                 rcBlockInfo = _rcMapChip.m_orcBlockInfo;
                 
                 // 1 update
-                if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32opt_update_w, f32opt_update_h) && !clskMisc.checkBits_b(rcBlockInfo.m_ou32BlockState, 1U<<19)) {
+                if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32opt_update_w, f32opt_update_h) && !clskMisc.checkBits_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___WALK_INF)) {
                     _rcMapChip.m_bVisible_update = false;
                 }
                 else {
@@ -1433,7 +1433,7 @@ namespace aVoxelAct
                     // render判定
                     if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32w, f32h)) {
                         _rcMapChip.m_bVisible_render = false;
-                        if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 23)) { 
+                        if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___UPDATE_EQ_RENDER)) { 
                             // gatherActive2を通さない
                             _rcMapChip.m_bVisible_update = false;   // <- active_update2
                             continue;
@@ -1457,16 +1457,16 @@ namespace aVoxelAct
         private void gatherActiveInside_portal()
         {
             // とりあえずとめたので普通に対応している
-            const float f32opt_update_w = 1.35f;                        // 余分な判定をyureで確保する
-            const float f32opt_update_h = 2.4f;                         // 余分な判定をyureで確保する 横幅で切ってるから調整
-            const float f32opt_render_w = 1.1f;                        // 余分な判定をyureで確保する
-            const float f32opt_render_h = 1.9555556f;
+            const float f32opt_update_w = clsGame1.g_ofClipK_updateX;                        // 余分な判定をyureで確保する
+            const float f32opt_update_h = clsGame1.g_ofClipK_updateY;                        // 余分な判定をyureで確保する 横幅で切ってるから調整
+            const float f32opt_render_w = clsGame1.g_ofClipK_renderX;                       // 余分な判定をyureで確保する
+            const float f32opt_render_h = clsGame1.g_ofClipK_renderY;
 
             // カメラから視錐台を求める
-            float f32Left = m_rcCamera.sTargetVec.X - 250;
-            float f32Right = m_rcCamera.sTargetVec.X + 250;
-            float f32Bottom = m_rcCamera.sTargetVec.Y - 250 * 0.540f;
-            float f32Top = m_rcCamera.sTargetVec.Y + 250 * 0.540f;
+            float f32Left = m_rcCamera.sTargetVec.X - clsGame1.g_ofPortalRangeX;
+            float f32Right = m_rcCamera.sTargetVec.X + clsGame1.g_ofPortalRangeX;
+            float f32Bottom = m_rcCamera.sTargetVec.Y - clsGame1.g_ofPortalRangeY;
+            float f32Top = m_rcCamera.sTargetVec.Y + clsGame1.g_ofPortalRangeY;
 
             clsBlockInfo rcBlockInfo;
             float f32w, f32h;
@@ -1483,13 +1483,13 @@ namespace aVoxelAct
                         f32w = f32opt_update_w;
                         f32h = f32opt_update_h;
                         if (30 < _rcMapChip.m_cBlocks.s32BdY_h) {
-                            f32w *= 2.35f;
-                            f32h *= 2.35f;
+                            f32w *= clsGame1.g_ofClipK_BigSize30;
+                            f32h *= clsGame1.g_ofClipK_BigSize30;
                         }
                         rcBlockInfo = _rcMapChip.m_orcBlockInfo;
 
                         // 1 update
-                        if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32w, f32h) && !clskMisc.checkBits_b(rcBlockInfo.m_ou32BlockState, 1U<<19)) {
+                        if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32w, f32h) && !clskMisc.checkBits_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___WALK_INF)) {
                             _rcMapChip.m_bVisible_update = false;
                         }
                         else {
@@ -1499,14 +1499,14 @@ namespace aVoxelAct
                             f32w = f32opt_render_w;
                             f32h = f32opt_render_h;
                             if (30 < _rcMapChip.m_cBlocks.s32BdY_h) {
-                                f32w *= 2.35f;
-                                f32h *= 2.35f;
+                                f32w *= clsGame1.g_ofClipK_BigSize30;
+                                f32h *= clsGame1.g_ofClipK_BigSize30;
                             }
 
                             // render判定
                             if (!clskMisc.get2d2Clip(ref _rcMapChip.m_sPos, f32w, f32h)) {
                                 _rcMapChip.m_bVisible_render = false;
-                                if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, 1U << 23)) { 
+                                if (clskMisc.checkBit_b(rcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___UPDATE_EQ_RENDER)) { 
                                     // gatherActive2を通さない
                                     _rcMapChip.m_bVisible_update = false;   // <- active_update2
                                     continue;
