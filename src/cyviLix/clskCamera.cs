@@ -35,16 +35,16 @@ public class clskCamera
 
 		// Both projections use the viewport as it is at this moment. A later viewport or
 		// resolution change is not reflected until a new camera is built.
-		GraphicsDevice cData = clskSys.RS().cGraphicsDevice;
+		GraphicsDevice cGraphicsDevice = clskSys.RS().cGraphicsDevice;
 
 		//--- perspective ---
 		m_sPerspectiveMtx = Matrix.CreatePerspectiveFieldOfView(
 			clskMath.Deg2Rad(45f)/*水平*/,
-			cData.Viewport.AspectRatio,
+			cGraphicsDevice.Viewport.AspectRatio,
 			m_f32ClipNear, m_f32ClipFar );
 
 		//--- ortho ---
-		Rectangle	sRect = cData.Viewport.Bounds;
+		Rectangle	sRect = cGraphicsDevice.Viewport.Bounds;
 		// Passing Bounds.Bottom as bottom and Bounds.Top as top maps y=0 to the top edge.
 		// Orthographic coordinates therefore match screen pixels, with y growing downward.
 		m_sOrthoMtx = Matrix.CreateOrthographicOffCenter(

@@ -30,7 +30,7 @@ namespace cyviLix
             float f32Val;
             Vector3.Dot(ref edge1, ref vCross, out f32Val);
 
-            if (f32Val > (float)-1e-45 && f32Val < float.Epsilon)
+            if (f32Val > -float.Epsilon && f32Val < float.Epsilon)
             {
                 //内積が小さすぎる場合は外積すると乱暴な大きい数になる
                 return false;

@@ -28,12 +28,12 @@ namespace cyviLix
         private const Int32 LIST_CAPACITY = (16);
 
         // パッドのビット.
-        private const UInt32 PAD_DIR_UP = (65536);
-        private const UInt32 PAD_DIR_DOWN = (131072);
-        private const UInt32 PAD_DIR_RIGHT = (262144);
-        private const UInt32 PAD_DIR_LEFT = (524288);
-        private const UInt32 PAD_BTN_QUICK = (256);
-        private const UInt32 PAD_BTN_FINE = (16);
+        private const UInt32 PAD_DIR_UP = clskPad.P_UP;
+        private const UInt32 PAD_DIR_DOWN = clskPad.P_DOWN;
+        private const UInt32 PAD_DIR_RIGHT = clskPad.P_RIGHT;
+        private const UInt32 PAD_DIR_LEFT = clskPad.P_LEFT;
+        private const UInt32 PAD_BTN_QUICK = clskPad.P_L3;
+        private const UInt32 PAD_BTN_FINE = clskPad.P_L1;
 
         // メニューのカーソル.
         enum enmCursor
@@ -440,10 +440,10 @@ namespace cyviLix
 
             clskTopMenu cTopMenu = m_TopMenuList[m_s32TopMemuCursor];
 
-            List<clskDetailMenu> List = cTopMenu.getDetailMenuList;
+            List<clskDetailMenu> cDetailMenuList = cTopMenu.getDetailMenuList;
 
             Int32 ii = 0;
-            foreach (clskDetailMenu e in List)
+            foreach (clskDetailMenu e in cDetailMenuList)
             {
                 if (ii++ == m_s32DetailMemuCursor)
                 {

@@ -26,7 +26,7 @@ namespace cyviLix
 			double f32Rad;
 
 			{
-				double f32Hyp = Math.Sqrt( (double)( rsPos.X * rsPos.X + rsPos.Y * rsPos.Y ) );
+				double f32Hyp = Math.Sqrt( rsPos.X * rsPos.X + rsPos.Y * rsPos.Y );
 
 				f32Rad = 	Math.Acos( rsPos.X / f32Hyp );
 				f32Rad = f32Rad / MathHelper.Pi * 180;
@@ -45,7 +45,7 @@ namespace cyviLix
 				if( 0.5 <= f32Rad ) ++ s32Deg;
 			}
 
-			return ( (float)s32Deg );
+			return ( s32Deg );
 		}
 
 		public static float Vec3Rad_XY( ref Vector3 rsPos )
@@ -57,7 +57,7 @@ namespace cyviLix
 			double f32Rad;
 
 			{
-				double f32Hyp = Math.Sqrt( (double)( rsPos.X * rsPos.X + rsPos.Y * rsPos.Y ) );
+				double f32Hyp = Math.Sqrt( rsPos.X * rsPos.X + rsPos.Y * rsPos.Y );
 
 				f32Rad = 	Math.Acos( rsPos.X / f32Hyp );
 				f32Rad = f32Rad / MathHelper.Pi * 180;
@@ -76,7 +76,7 @@ namespace cyviLix
 				if( 0.5 <= f32Rad ) ++ s32Deg;
 			}
 
-			return ( (float)s32Deg );
+			return ( s32Deg );
 		}
 
 		//	線形補間

@@ -116,11 +116,11 @@ namespace cyviLix
 
 
         // リミット最低値
-        static public bool limitMin<T>(ref T a, T man) where T : IComparable
+        static public bool limitMin<T>(ref T a, T min) where T : IComparable
         {
-            if (a.CompareTo(man) < 0)
+            if (a.CompareTo(min) < 0)
             {
-                a = man;
+                a = min;
                 return true;
             }
 
@@ -204,7 +204,7 @@ namespace cyviLix
         //--------------------------------------------------
         static public uint checkBit(uint a, uint b)
         {
-            return (uint)(a & b);
+            return (a & b);
         }
 
 
@@ -264,7 +264,7 @@ namespace cyviLix
         //--------------------------------------------------
         static public uint getTrigBit(uint a, uint b)
         {
-            return (uint)((a ^ b) & b);
+            return ((a ^ b) & b);
         }
 
 
@@ -276,7 +276,7 @@ namespace cyviLix
         //--------------------------------------------------
         static public uint getDownBit(uint a, uint b)
         {
-            return (uint)((a ^ b) & a);
+            return ((a ^ b) & a);
         }
 
         //--------------------------------------------------
@@ -343,10 +343,10 @@ namespace cyviLix
         {
             Color cColor = getColor(s32Cnt);
 
-            Vector4 tVec4 = new Vector4((float)cColor.R / 255.0f,
-                                        (float)cColor.G / 255.0f,
-                                        (float)cColor.B / 255.0f,
-                                        (float)cColor.A / 255.0f);
+            Vector4 tVec4 = new Vector4(cColor.R / 255.0f,
+                                        cColor.G / 255.0f,
+                                        cColor.B / 255.0f,
+                                        cColor.A / 255.0f);
             return (tVec4);
         }
 
@@ -355,10 +355,10 @@ namespace cyviLix
         {
             Color cColor = getColor(s32Cnt);
 
-            Vector4 tVec4 = new Vector4((float)cColor.R / 255.0f,
-                                        (float)cColor.G / 255.0f,
-                                        (float)cColor.B / 255.0f,
-                                        (float)bAlpha / 255.0f);
+            Vector4 tVec4 = new Vector4(cColor.R / 255.0f,
+                                        cColor.G / 255.0f,
+                                        cColor.B / 255.0f,
+                                        bAlpha / 255.0f);
             return (tVec4);
         }
 
@@ -367,9 +367,9 @@ namespace cyviLix
         {
             Color cColor = getColor(s32Cnt);
 
-            Vector4 tVec4 = new Vector4((float)cColor.R / 255.0f,
-                                        (float)cColor.G / 255.0f,
-                                        (float)cColor.B / 255.0f,
+            Vector4 tVec4 = new Vector4(cColor.R / 255.0f,
+                                        cColor.G / 255.0f,
+                                        cColor.B / 255.0f,
                                         f32Alpha);
             return (tVec4);
         }
@@ -573,14 +573,14 @@ namespace cyviLix
             //--------------------------------------------------
             m_tcFont_DP = m_cGame.Content.Load<SpriteFont>("FontDebug");
 
-            int s32Size = (int)((float)m_tcFont_DP.LineSpacing * 0.8f);
+            int s32Size = (int)(m_tcFont_DP.LineSpacing * 0.8f);
 
             setDpSize(s32Size, s32Size);
 
 
             //--------------------------------------------------
             m_tcFont_GP = m_cGame.Content.Load<SpriteFont>("FontGame");
-            s32Size = (int)((float)m_tcFont_GP.LineSpacing * 0.8f);
+            s32Size = (int)(m_tcFont_GP.LineSpacing * 0.8f);
 
             setGpSize(s32Size, s32Size);
         }
@@ -609,8 +609,8 @@ namespace cyviLix
         //--------------------------------------------------
         static public void GP(int s32xI, int s32yI, string format, params object[] args)
         {
-            s32xI *= (int)((float)m_s32FontWidht_Gp * m_tf32Scale_GP);
-            s32yI *= (int)((float)m_s32FontHeight_Gp * m_tf32Scale_GP);
+            s32xI *= (int)(m_s32FontWidht_Gp * m_tf32Scale_GP);
+            s32yI *= (int)(m_s32FontHeight_Gp * m_tf32Scale_GP);
 
             GP2(s32xI, s32yI, format, args);
         }

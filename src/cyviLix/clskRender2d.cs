@@ -378,14 +378,14 @@ namespace cyviLix
 
         public void createVb< T>(T[] asVertexDataI, 
             Type vertexType,
-            out VertexBuffer m_cVertexBufferO) where T : struct
+            out VertexBuffer cVertexBufferO) where T : struct
         {
-            m_cVertexBufferO = new VertexBuffer(m_rcGraphicsDevice,
+            cVertexBufferO = new VertexBuffer(m_rcGraphicsDevice,
                 vertexType,
                 asVertexDataI.Length,
                 BufferUsage.WriteOnly);
 
-            m_cVertexBufferO.SetData<T>(asVertexDataI);
+            cVertexBufferO.SetData<T>(asVertexDataI);
         }
 
 

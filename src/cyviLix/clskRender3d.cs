@@ -49,10 +49,10 @@ namespace cyviLix
       }
 
 
-      public void createVb<T>(T[] asVertexData_i, Type vertexType, out VertexBuffer m_cVertexBuffer_o) where T : struct
+      public void createVb<T>(T[] asVertexData_i, Type vertexType, out VertexBuffer cVertexBuffer_o) where T : struct
       {
-         m_cVertexBuffer_o = new VertexBuffer(m_rcGraphicsDevice, vertexType, asVertexData_i.Length, BufferUsage.WriteOnly);
-         m_cVertexBuffer_o.SetData<T>(asVertexData_i);
+         cVertexBuffer_o = new VertexBuffer(m_rcGraphicsDevice, vertexType, asVertexData_i.Length, BufferUsage.WriteOnly);
+         cVertexBuffer_o.SetData<T>(asVertexData_i);
       }
 
       //*

@@ -236,12 +236,12 @@ public class clskString
 		// one kanji among ASCII gives true.
 		System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-		int num = enc.GetByteCount(rcString);
+		int s32ByteCount = enc.GetByteCount(rcString);
 
 		//文字列の長さを取得。半角・全角は関係ない。
 		int len = rcString.Length;
 
-		if (num == len) {
+		if (s32ByteCount == len) {
 			return false; //半角文字である
 		} else {
 			return true; //全角文字である

@@ -52,9 +52,9 @@ namespace cyviLix
 				m_f32SafeAreaPer = value;
 				var per = (1.0f-m_f32SafeAreaPer)*0.5f;
 				m_sSafeAreaRect.X = (gs32)(s32Width*per);
-				m_sSafeAreaRect.Width = s32Width - ((gs32)m_sSafeAreaRect.X<<1);
+				m_sSafeAreaRect.Width = s32Width - (m_sSafeAreaRect.X<<1);
 				m_sSafeAreaRect.Y = (gs32)(s32Height*per);
-				m_sSafeAreaRect.Height = s32Height - ((gs32)m_sSafeAreaRect.Y<<1);
+				m_sSafeAreaRect.Height = s32Height - (m_sSafeAreaRect.Y<<1);
 			}
 			get{
 				return m_f32SafeAreaPer;
