@@ -214,14 +214,14 @@ namespace aVoxelAct
         {
             get
             {
-                return (float)1f;
+                return m_of32BlockSize;
             }
         }
         public static float of32BlockSize_h
         {
             get
             {
-                return (float)0.5f;
+                return m_of32BlockSize_h;
             }
         }
         public static IndexBuffer IndexBuffer_block

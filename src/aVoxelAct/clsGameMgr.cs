@@ -47,8 +47,6 @@ namespace aVoxelAct
 			m_rcPeripheral = clskPeripheral.RS();
 			m_rcPeripheral.f32AnalogPlay = 0.3f;
 
-			var  s32ScreenWidth = m_rcSys.cGraphics.PreferredBackBufferWidth;
-			var  s32ScreenHeight = m_rcSys.cGraphics.PreferredBackBufferHeight;
 
 			//設定：カメラの情報
 			m_sViewMtx_RT = Matrix.CreateLookAt(new Vector3(0, 0, 1), new Vector3(0, 0, 0), Vector3.Up);
@@ -95,7 +93,7 @@ namespace aVoxelAct
 		{
 			if(m_cPause == null && m_cOkNo == null)
 			{
-				if(   m_rcPeripheral.cPadM.trig( 128u ) 
+				if(   m_rcPeripheral.cPadM.trig( clskPad.P_ST ) 
 				  || Guide.IsVisible || m_rcPeripheral.s32PadNum == 0
 				  || !Game.IsActive )
 				{
@@ -106,8 +104,7 @@ namespace aVoxelAct
 			else
 			if(m_cPause != null)
 			{
-				var	n = m_cPause.eSelected;
-				switch(n)
+				switch(m_cPause.eSelected)
 				{
 					case clsPause.enmCursor.CS___OPTIMIZE_COLOR:	break;
 					case clsPause.enmCursor.CS___CHECK_POINT:		m_cOkNo = new clsPause(new string[]{ "チェックポイント？" , "check point?" }[m_rcSys.s32Language]);
@@ -129,8 +126,7 @@ namespace aVoxelAct
 			{
 				if(m_cOkNo.sMessage == "check point?" || m_cOkNo.sMessage == "チェックポイント？")
 				{
-					var	n = m_cOkNo.eSelected;
-					switch(n)
+					switch(m_cOkNo.eSelected)
 					{
 						case clsPause.enmCursor.CS___OK:		m_cEntityMgr.restart(false);
 																m_cOkNo.remove();	m_cOkNo = null;
@@ -147,8 +143,7 @@ namespace aVoxelAct
 				else
 				if(m_cOkNo.sMessage == "gameover continue?" || m_cOkNo.sMessage == "ゲームオーバー ツヅケル？")
 				{
-					var	n = m_cOkNo.eSelected;
-					switch(n)
+					switch(m_cOkNo.eSelected)
 					{
 						case clsPause.enmCursor.CS___OK:		m_cEntityMgr.restart(false);
 																m_cOkNo.remove();	m_cOkNo = null;
@@ -163,8 +158,7 @@ namespace aVoxelAct
 				else
 				if(m_cOkNo.sMessage == "go to title?" || m_cOkNo.sMessage == "タイトルニモドル？")
 				{
-					var	n = m_cOkNo.eSelected;
-					switch(n)
+					switch(m_cOkNo.eSelected)
 					{
 						case clsPause.enmCursor.CS___OK:		clsSeqMgr.RS().backSeq();
 																m_cOkNo.remove();	m_cOkNo = null;
@@ -180,8 +174,7 @@ namespace aVoxelAct
 				else
 				if(m_cOkNo.sMessage == "really?" || m_cOkNo.sMessage == "ホント？")
 				{
-					var n = m_cOkNo.eSelected;
-					switch( n )
+					switch(m_cOkNo.eSelected)
 					{
 						case clsPause.enmCursor.CS___OK:		clsGame1.RS().bFinish = true;	return;
 						case clsPause.enmCursor.CS___RESUME:

@@ -26,7 +26,7 @@ public class clsHud : clskLikeTask
 	private clskRender2d				m_rcRender2d				= null;
 	private const byte					m_ou8FourCornersAlpha_def	= 140;
 	private byte						m_u8FourCornersAlpha		= m_ou8FourCornersAlpha_def;
-	private	clsPlayer					m_rsPlayer					= null;
+	private	clsPlayer					m_rcPlayer					= null;
 	private clsGameMgr					m_rcGameMgr					= null;
 	private clskPeripheral				m_rcPeripheral				= null;
 	private Texture2D[]					m_cTextures					= new Texture2D[(int)enmTex.TX___MAX];
@@ -65,7 +65,7 @@ public class clsHud : clskLikeTask
 
 		m_s32DrawX					= m_s32OffX;
 		m_s32DrawY					= m_s32OffY;
-		m_rsPlayer					= clsPlayer.RS();
+		m_rcPlayer					= clsPlayer.RS();
 		m_rcRender2d				= clskRender2d.RS();
 		m_rcGameMgr					= clsGameMgr.RS();
 		m_rcPeripheral				= clskPeripheral.RS();
@@ -90,7 +90,7 @@ public class clsHud : clskLikeTask
 
 	private void			renderFourCorners()
 	{
-		if(100.0f <= m_rsPlayer.f32Hp)
+		if(clsPlayer.m_of32Param_MaxHp <= m_rcPlayer.f32Hp)
 		{
 			if((--m_u8FourCornersAlpha) < m_ou8FourCornersAlpha_def)	m_u8FourCornersAlpha = m_ou8FourCornersAlpha_def;
 		}
@@ -106,9 +106,8 @@ public class clsHud : clskLikeTask
 		m_rcEffect.Parameters["g_mWorldViewProjection"].SetValue(clsCamera.RS().sOrthoMtx);
 		m_rcEffect.Parameters["g_fIndirectForce"].SetValue(0.1f);
 
-		Matrix				m0						= Matrix.CreateScale(1.35f) *
-														Matrix.CreateTranslation(m_rcSys.f32GameCnt * 0.002f, m_rcSys.f32GameCnt * 0f, 0);
-		m_rcEffect.Parameters["g_mTex1Mtx"].SetValue(m0);
+		m_rcEffect.Parameters["g_mTex1Mtx"].SetValue(Matrix.CreateScale(1.35f) *
+														Matrix.CreateTranslation(m_rcSys.f32GameCnt * 0.002f, m_rcSys.f32GameCnt * 0f, 0));
 
 		//構築
 		int					s32X					= 0;
@@ -143,14 +142,14 @@ public class clsHud : clskLikeTask
 
 	private void			renderDeathMark()
 	{
-		if(100.0f <= m_rsPlayer.f32Hp || m_rsPlayer.isDead())	return;
+		if(clsPlayer.m_of32Param_MaxHp <= m_rcPlayer.f32Hp || m_rcPlayer.isDead())	return;
 
 		//Color
-		float				f32A			= (1f - m_rsPlayer.f32Hp * 0.01f);
+		float				f32A			= (1f - m_rcPlayer.f32Hp * clsPlayer.m_of32Param_MaxHp_per);
 
 		//S2
 		Vector2				sPos			= Vector2.Zero;
-		Vector3				sPlayerPos		= m_rsPlayer.sPos;
+		Vector3				sPlayerPos		= m_rcPlayer.sPos;
 		clskMisc.get3d2Screen2d(ref sPlayerPos, ref sPos);
 		float				f32S			= (float)System.Math.Sin(m_rcSys.f32GameCnt * 0.1f) * 0.075f + 1;
 		
@@ -209,8 +208,8 @@ public class clsHud : clskLikeTask
 			string[]	cCoin				= new string[2]{"コイン"	, "coin"	};
 			string[]	cTime				= new string[2]{"タイム"	, "time"	};
 
-			clskMisc.GP2(m_s32DrawX, m_s32DrawY, cScore[m_rcSys.s32Language]	+ ":{0}", m_rsPlayer.s32Score);
-			clskMisc.GP2(m_s32DrawX + 290, m_s32DrawY, cCoin[m_rcSys.s32Language]	+ ":{0}", m_rsPlayer.s32Coins);
+			clskMisc.GP2(m_s32DrawX, m_s32DrawY, cScore[m_rcSys.s32Language]	+ ":{0}", m_rcPlayer.s32Score);
+			clskMisc.GP2(m_s32DrawX + 290, m_s32DrawY, cCoin[m_rcSys.s32Language]	+ ":{0}", m_rcPlayer.s32Coins);
 			clskMisc.GP2(m_s32DrawX + 560, m_s32DrawY, cTime[m_rcSys.s32Language]	+ ":{0:d2}:{1:d2}:{2:d2}", m_rcGameMgr.s32GameHour, m_rcGameMgr.s32GameMinute, (int)m_rcGameMgr.f32GameSec);
 		}
 		if(!renderBlackBelt())		return;
@@ -218,12 +217,12 @@ public class clsHud : clskLikeTask
 			int			s32Y				= m_s32BlaBelt_renderY - 123;
 
 			string[]	cLife				= new string[2]{"ザンキ"	, "men"		};
-			string[]	cCheckPoint			= new string[2]{"タグ"		, "tags"};
-			string[]	cMoney				= new string[2]{"カギ"		, "keys"	};
+			string[]	cTags				= new string[2]{"タグ"		, "tags"};
+			string[]	cKeys				= new string[2]{"カギ"		, "keys"	};
 
-			clskMisc.GP2(m_s32DrawX +170, s32Y, cLife[m_rcSys.s32Language]			+ ":{0}", m_rsPlayer.s32Men);
-			clskMisc.GP2(m_s32DrawX + 430, s32Y, cCheckPoint[m_rcSys.s32Language]	+ ":{0}", m_rsPlayer.s32Tags);
-			clskMisc.GP2(m_s32DrawX + 830, s32Y, cMoney[m_rcSys.s32Language]		+ ":{0}", m_rsPlayer.s32Keys);
+			clskMisc.GP2(m_s32DrawX +170, s32Y, cLife[m_rcSys.s32Language]			+ ":{0}", m_rcPlayer.s32Men);
+			clskMisc.GP2(m_s32DrawX + 430, s32Y, cTags[m_rcSys.s32Language]	+ ":{0}", m_rcPlayer.s32Tags);
+			clskMisc.GP2(m_s32DrawX + 830, s32Y, cKeys[m_rcSys.s32Language]		+ ":{0}", m_rcPlayer.s32Keys);
 		
 		}
 

@@ -164,7 +164,7 @@ namespace aVoxelAct
 
 			clskRender2d.RS().dataAll(	x*clskMisc.t_s32FontWidht_Gp-90, y*clskMisc.t_s32FontHeight_Gp-50, 
 										520, 50+(m_eMenuList.Count+2)*clskMisc.t_s32FontHeight_Gp*3,
-										Color.White, m_rcGame1.cTextures[ 0 ] );
+										Color.White, m_rcGame1.cTextures[ (int)clsGame1.enmAlwaysTex.TX___PAUSE ] );
 
 			//めっせ
 			clskMisc.GPC( (byte)clskMath.rand(256), (byte)clskMath.rand(256), (byte)clskMath.rand(256) );
@@ -261,7 +261,7 @@ namespace aVoxelAct
 
 			Matrix b_cMatrix =	Matrix.CreateScale( 1.5f ) *
 								Matrix.CreateRotationX( clskMath.PI ) *
-								Matrix.CreateTranslation( new Vector3( 520, 245+(int)( (int)m_eCursor * 48 ), -10 ) );
+								Matrix.CreateTranslation( new Vector3( 520, 245+(int)m_eCursor * 48, -10 ) );
 			m_acBlock_player[ m_rcSys.s32TonTon ].renderOrtho( ref b_cMatrix );
 
 			base.Draw( cGameTimeI );
@@ -301,7 +301,7 @@ namespace aVoxelAct
 		{
 			clskRender2d.RS().dataAll(	10, 80, 
 										1270, 545,
-										Color.White, m_rcGame1.cTextures[ 0 ] );
+										Color.White, m_rcGame1.cTextures[ (int)clsGame1.enmAlwaysTex.TX___PAUSE ] );
 
 			clsPlayer cPlayer = clsPlayer.RS();
 
@@ -420,7 +420,7 @@ namespace aVoxelAct
 		{
 			clskRender2d.RS().dataAll(	0, 0+70, 
 										1280, 585,
-										Color.White, m_rcGame1.cTextures[ 0 ] );
+										Color.White, m_rcGame1.cTextures[ (int)clsGame1.enmAlwaysTex.TX___PAUSE ] );
 		}
 		public enmCursor eSelected{ get{ return m_eSelected; } }
 		public bool bStop{ set{ m_bStop=value; } get{ return m_bStop; } }

@@ -30,7 +30,7 @@ namespace aVoxelAct {
         /// </summary>
         private const int NUM_STAR_TEXTURES = 12;
         private const int MAX_PASSES = 3;	// Max number of star filter passes
-        private const int NUM_SAMPLES = 8;	// The number of taps; this value must match the definition in countlsPostEffect.fx!
+        private const int NUM_SAMPLES = 8;	// The number of taps; this value must match the definition in Effect1 (Star.frag)!
         private const int MAX_STARLINES = 8;	// Max number of star lines (star filter pass 1)
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace aVoxelAct {
         /// Eight entries to match MAX_STARLINES. They stay null until setGlareDef runs, which the
         /// constructor does.
         /// </summary>
-        private STARLINE[] m_pStarLine = new STARLINE[8];
+        private STARLINE[] m_pStarLine = new STARLINE[MAX_STARLINES];
 
         /// <summary>
         /// This initial row is replaced in the constructor by setGlareDef.
@@ -346,7 +346,7 @@ namespace aVoxelAct {
             for (int k = 0; k < MAX_STARLINES; k++) {
                 m_pStarLine[k] = new STARLINE();
 
-                m_pStarLine[k].dwNumPasses = (int)m_starDef.m_nPasses;
+                m_pStarLine[k].dwNumPasses = m_starDef.m_nPasses;
                 m_pStarLine[k].fSampleLength = m_starDef.m_fSampleLength;
                 m_pStarLine[k].fAttenuation = m_starDef.m_fAttenuation;
                 m_pStarLine[k].fInclination = fStarLineInc * k;
@@ -820,18 +820,18 @@ namespace aVoxelAct {
 
             // The base rotation adds the preset tilt, the star row tilt and one degree per unit of
             // m_rcSys.f32GameCnt, so the star turns as that counter advances.
-            float f32Inclination = m_GlareDef.m_fStarInclination + m_starDef.m_fInclination + cyviLix.clskMath.Deg2Rad((float)m_rcSys.f32GameCnt);
+            float f32Inclination = m_GlareDef.m_fStarInclination + m_starDef.m_fInclination + cyviLix.clskMath.Deg2Rad(m_rcSys.f32GameCnt);
 
             for (int i = 0; i < m_starDef.m_nStarLines; i++) {
                 STARLINE sStarLine = m_pStarLine[i];
 
                 cyviLix.clskRenderTarget pSrcTexture = m_cStarSourceTexture;
                 // SampleLengths
-                float HalfFieldOfViewVertical = f32Inclination + sStarLine.fInclination;
+                float f32LineInclination = f32Inclination + sStarLine.fInclination;
                 // Sine goes to U over the width and cosine to V over the height, so angle 0 steps
                 // only along V. That is one texel per sample, 1/362, on the 322x362 star source.
-                float SinStep = ((float)Math.Sin(HalfFieldOfViewVertical) / m_cStarSourceTexture.s32w) * sStarLine.fSampleLength;
-                float CosStep = ((float)Math.Cos(HalfFieldOfViewVertical) / m_cStarSourceTexture.s32h) * sStarLine.fSampleLength;
+                float SinStep = ((float)Math.Sin(f32LineInclination) / m_cStarSourceTexture.s32w) * sStarLine.fSampleLength;
+                float CosStep = ((float)Math.Cos(f32LineInclination) / m_cStarSourceTexture.s32h) * sStarLine.fSampleLength;
                 // Exponent per sample, scaled to the star source size: (atan(π/8) + 0.1) × 280 /
                 // (322 + 362) × 1.2 ≈ 0.233.
                 float fAttnPowScale = (fAttnAngle + 0.1f) * (1.0f * 280.0f) / ((m_cStarSourceTexture.s32w) + (m_cStarSourceTexture.s32h)) * 1.2f;
