@@ -55,10 +55,10 @@ namespace aVoxelAct
 		}
 		public override sealed void Update(GameTime cGameTimeI)
 		{
-			if(clskPeripheral.RS().cPadM.beta(0x01010000u))
+			if(clskPeripheral.RS().cPadM.beta(clskPad.P_UP | clskPad.P_A1_UP))
 			{	m_f32Scroll-= 10;
 			}
-			else if(clskPeripheral.RS().cPadM.beta(0x02020000u))
+			else if(clskPeripheral.RS().cPadM.beta(clskPad.P_DOWN | clskPad.P_A1_DOWN))
 			{	m_f32Scroll+= 10;
 			}
 			else
@@ -68,7 +68,7 @@ namespace aVoxelAct
 
 			// 決定で終了
 			if(null == clskFade.RS() || clskFade.RS().isMaxAndDead())
-			{	if(clskPeripheral.RS().cPadM.beta(0x00000081u))
+			{	if(clskPeripheral.RS().cPadM.beta(clskPad.P_A | clskPad.P_ST))
 				{	clsSeqMgr.RS().changeSeq(clsSeqMgr.enmSeq.EQ___EASY_MENU);
 					clsSoundMgr.RS().play("se_adv_ok_0");
 				}
@@ -91,9 +91,9 @@ namespace aVoxelAct
 			render.setWorldMatrix(ref m);
 			render.resetTexture();
 			effect.Parameters["gMaterialAmbientColor4"].SetValue(new Vector4(0.3f, 0.3f, 0.3f, 0.3f));
-			Vector3 v3 = new Vector3(1.0f, 0, 1);
-			v3.Normalize();
-			effect.Parameters["gLightDir3"].SetValue(v3);
+			Vector3 sLightDir = new Vector3(1.0f, 0, 1);
+			sLightDir.Normalize();
+			effect.Parameters["gLightDir3"].SetValue(sLightDir);
 			effect.Parameters["gLightDiffuseColor4"].SetValue(new Vector4(1.0f, 1.0f, 1.0f, 1.0f));
 
 			m_f32RotSec+= m_rcSys.f32ElapsedSec_update;
@@ -169,26 +169,26 @@ namespace aVoxelAct
 			if(0 < clsSeqMgr.RS().s32ClearCnt)
 			{	clskMisc.GPC((byte)clskMath.rand(256), (byte)clskMath.rand(256), (byte)clskMath.rand(256));
 				s32Y+= 200;
-				string[] acStr2 = new string[]{
+				string[] acStrMirror = new string[]{
 					"*ミラーモードをアンロックしました！"
 				,	"*unlocked : mirror mode"
 				};
-				clskMisc.GP2(s32X+100, s32Y, acStr2[m_rcSys.s32Language]);
+				clskMisc.GP2(s32X+100, s32Y, acStrMirror[m_rcSys.s32Language]);
 				s32Y+= 40;
-				string[] acStr3 = new string[]{
+				string[] acStrTps = new string[]{
 					"*TPSカメラモードをアンロックしました！"
 				,	"*unlocked : TPS camera mode"
 				};
-				clskMisc.GP2(s32X + 100, s32Y, acStr3[m_rcSys.s32Language]);
+				clskMisc.GP2(s32X + 100, s32Y, acStrTps[m_rcSys.s32Language]);
 				s32Y+= 60;
-				s32Cnt = (((int)m_rcSys.s32GameCnt>>5) & 1);
+				s32Cnt = ((m_rcSys.s32GameCnt>>5) & 1);
 				clskMisc.GPC(Color.White);
 			}
 			else
 			{	s32Y+= 300;
 			}
 
-			string[] acStr4 = new string[]
+			string[] acStrNext = new string[]
 			{	"ツギノ [ア ボクセル] シリーズモ コウゴキタイ！"
 			,	"also next [a Voxel] series coming soon!"
 			};
@@ -196,7 +196,7 @@ namespace aVoxelAct
 			{	90
 			,	-90
 			};
-			clskMisc.GP2(s32X + as32DX[m_rcSys.s32Language], s32Y, acStr4[m_rcSys.s32Language]);
+			clskMisc.GP2(s32X + as32DX[m_rcSys.s32Language], s32Y, acStrNext[m_rcSys.s32Language]);
 
 			m = Matrix.CreateRotationY(m_rcSys.f32GameCnt * 0.05f + (clskMath.rad_90 * s32Cnt))
 					* Matrix.CreateTranslation(new Vector3(28, -207 + m_f32Scroll * 0.069f, -30));

@@ -92,11 +92,11 @@ namespace aVoxelAct
         }
         
         // パッド入力ビット
-        private const uint PAD_UP    = 0x01010000u;
-        private const uint PAD_DOWN  = 0x02020000u;
-        private const uint PAD_A     = 0x00000001u;
+        private const uint PAD_UP    = clskPad.P_UP | clskPad.P_A1_UP;
+        private const uint PAD_DOWN  = clskPad.P_DOWN | clskPad.P_A1_DOWN;
+        private const uint PAD_A     = clskPad.P_A;
         private const uint PAD_Y     = 0x00000004u;
-        private const uint PAD_START = 0x00000081u;
+        private const uint PAD_START = clskPad.P_A | clskPad.P_ST;
         
         // フィールド参照
             // カメラ
@@ -113,7 +113,7 @@ namespace aVoxelAct
         private clsSeqMgr			m_rcSeqMgr;
         
             // メニューカーソル
-        private enmCursor			t_eCursor = enmCursor.CS___START;
+        private enmCursor			m_eCursor = enmCursor.CS___START;
         
         // テクスチャハンドル
         private clsBlocks[]				m_acBlock = new clsBlocks[ 4 ];
@@ -140,36 +140,36 @@ namespace aVoxelAct
             // メニュー
             if( clskPeripheral.RS().cPadM.trig( PAD_UP ) )
             {
-                if( m_rcSeqMgr.s32ClearCnt == 0 && t_eCursor == enmCursor.CS___CONTINUE ){
-                    t_eCursor = enmCursor.CS___START;
+                if( m_rcSeqMgr.s32ClearCnt == 0 && m_eCursor == enmCursor.CS___CONTINUE ){
+                    m_eCursor = enmCursor.CS___START;
                 }
                 else
                 {
-                    t_eCursor = ( enmCursor )( t_eCursor - 1 );
+                    m_eCursor = ( enmCursor )( m_eCursor - 1 );
                 }
                 clsSoundMgr.RS().play( "se_adv_cursor_0" );
             }
             else if( clskPeripheral.RS().cPadM.trig( PAD_DOWN ) )
             {
-                if( m_rcSeqMgr.s32ClearCnt == 0 && t_eCursor == enmCursor.CS___START ){
-                    t_eCursor = enmCursor.CS___CONTINUE;
+                if( m_rcSeqMgr.s32ClearCnt == 0 && m_eCursor == enmCursor.CS___START ){
+                    m_eCursor = enmCursor.CS___CONTINUE;
                 }
                 else
                 {
-                    t_eCursor = ( enmCursor )( t_eCursor + 1 );
+                    m_eCursor = ( enmCursor )( m_eCursor + 1 );
                 }
                 clsSoundMgr.RS().play( "se_adv_cursor_0" );
             }
             // スクロール
-            clskMisc.limitLoop( ref t_eCursor , enmCursor.CS___START , enmCursor.CS___FINISH  );
+            clskMisc.limitLoop( ref m_eCursor , enmCursor.CS___START , enmCursor.CS___FINISH  );
             
             // ゲンゴ
-            if( t_eCursor == enmCursor.CS___LANGUAGE && clskPeripheral.RS().cPadM.rep( PAD_A ) ){
+            if( m_eCursor == enmCursor.CS___LANGUAGE && clskPeripheral.RS().cPadM.rep( PAD_A ) ){
                 m_rcSys.s32Language ^= 1;
                 clsSoundMgr.RS().play( "se_adv_cursor_0" );
             }
             // カメラ
-            if( t_eCursor == enmCursor.CS___CAMERA && clskPeripheral.RS().cPadM.rep( PAD_A ) ){
+            if( m_eCursor == enmCursor.CS___CAMERA && clskPeripheral.RS().cPadM.rep( PAD_A ) ){
                 m_rcSeqMgr.bOptionCameraMode = !m_rcSeqMgr.bOptionCameraMode;
                 clsSoundMgr.RS().play( "se_adv_cursor_0" );
             }
@@ -183,13 +183,13 @@ namespace aVoxelAct
                 if( m_bBoot && clsStorage.RS().bExistFile )
                 {
                     m_bBoot = false;
-                    t_eCursor = enmCursor.CS___CONTINUE;
+                    m_eCursor = enmCursor.CS___CONTINUE;
                 }
                 if( clskPeripheral.RS().cPadM.trig( PAD_START ) || bKeyIn )
                 {
                     // フェード処理中？（多重遷移禁止
                     if( clskFade.RS() == null || clskFade.RS().isMaxAndDead() ){
-                        switch( t_eCursor )
+                        switch( m_eCursor )
                         {
                             case enmCursor.CS___START :
                                 // ゲームウィンドウへ移行
@@ -337,14 +337,14 @@ namespace aVoxelAct
             // 反射描画
             renderReflect();
             
-            clsPostEffect m_rcPostEffect = clsPostEffect.RS();
+            clsPostEffect rcPostEffect = clsPostEffect.RS();
             
             // ポストエフェクト有効
-            m_rcPostEffect.setGlareDef( clsPostEffect.EGLARELIBTYPE.GLT_CHEAPLENS );
+            rcPostEffect.setGlareDef( clsPostEffect.EGLARELIBTYPE.GLT_CHEAPLENS );
             
-            m_rcPostEffect.cSceneTexture.sBgColor = m_rcSys.sBackGroundColor;
+            rcPostEffect.cSceneTexture.sBgColor = m_rcSys.sBackGroundColor;
             
-            m_rcPostEffect.cSceneTexture.setRenderTarget( true );
+            rcPostEffect.cSceneTexture.setRenderTarget( true );
             
             // 行列リセット
             m_rcRender3d.setMatrix();
@@ -542,8 +542,8 @@ namespace aVoxelAct
                                                                                         s32MY += 2;
                                                                                         
                                                                                         // カクゴ
-                                                                                        int nCursor = (int)t_eCursor;
-                                                                                        if( m_rcSeqMgr.s32ClearCnt == 0 && 0 < (int)t_eCursor ){
+                                                                                        int nCursor = (int)m_eCursor;
+                                                                                        if( m_rcSeqMgr.s32ClearCnt == 0 && 0 < (int)m_eCursor ){
                                                                                             nCursor -= 2;
                                                                                         }
                                                                                         float	z = -6;
@@ -582,7 +582,7 @@ namespace aVoxelAct
                                                                                         cyviLix.clskMisc.GPI();
                                                                                         
                                                                                         // ポストエフェクトをかける
-                                                                                        m_rcPostEffect.renderPostEffect();
+                                                                                        rcPostEffect.renderPostEffect();
                                                                                         
                                                                                         base.Draw( cGameTimeI );
                                                                                     }

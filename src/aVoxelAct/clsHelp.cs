@@ -45,7 +45,7 @@ namespace aVoxelAct {
         }
 
         public sealed override void Update(GameTime cGameTimeI) {
-            if (clskPeripheral.RS().cPadM.trig(3)) {
+            if (clskPeripheral.RS().cPadM.trig(clskPad.P_A | clskPad.P_B)) {
                 m_cHelpRender.remove();
                 m_cHelpRender = null;
                 clsSeqMgr.RS().changeSeq(clsSeqMgr.enmSeq.EQ___EASY_MENU);

@@ -165,11 +165,11 @@ namespace aVoxelAct
 		    rcGameMgr.s32GameMinute = m_sSaveLoadData.m_s32GameMinute;
 		    rcGameMgr.f32GameSec = m_sSaveLoadData.m_f32GameSec;
 
-		    clsSeqMgr rcScqMgr = clsSeqMgr.RS();
+		    clsSeqMgr rcSeqMgr = clsSeqMgr.RS();
 
-		    rcScqMgr.s32ClearCnt = m_sSaveLoadData.m_s32ClearCnt;
-		    rcScqMgr.bMirrorMode = m_sSaveLoadData.m_bMirrorMode;
-		    rcScqMgr.bTpsMode = m_sSaveLoadData.m_bTpsMode;
+		    rcSeqMgr.s32ClearCnt = m_sSaveLoadData.m_s32ClearCnt;
+		    rcSeqMgr.bMirrorMode = m_sSaveLoadData.m_bMirrorMode;
+		    rcSeqMgr.bTpsMode = m_sSaveLoadData.m_bTpsMode;
 
             cyviLix.clskSys.RS().eLanguage = m_sSaveLoadData.m_eLanguage;
 
@@ -290,8 +290,7 @@ namespace aVoxelAct
 
 		    m_sSaveLoadData.m_s32Version = m_os32Version;
 
-            Vector3 sPos_tmp = rcPlayer.sPos_checkPoint_0;
-            m_sSaveLoadData.m_cPos = sPos_tmp;
+            m_sSaveLoadData.m_cPos = rcPlayer.sPos_checkPoint_0;
 
 		    m_sSaveLoadData.m_s32Score = rcPlayer.s32Score;
 		    m_sSaveLoadData.m_s32Coins = rcPlayer.s32Coins;
@@ -307,12 +306,12 @@ namespace aVoxelAct
 		    m_sSaveLoadData.m_s32GameMinute = rcGameMgr.s32GameMinute;
 		    m_sSaveLoadData.m_f32GameSec = rcGameMgr.f32GameSec;
 
-		    clsSeqMgr rcScqMgr = clsSeqMgr.RS();
+		    clsSeqMgr rcSeqMgr = clsSeqMgr.RS();
 
-		    m_sSaveLoadData.m_s32ClearCnt = rcScqMgr.s32ClearCnt;
-		    m_sSaveLoadData.m_bOptionCameraMode = rcScqMgr.bOptionCameraMode;
-		    m_sSaveLoadData.m_bMirrorMode = rcScqMgr.bMirrorMode;
-		    m_sSaveLoadData.m_bTpsMode = rcScqMgr.bTpsMode;
+		    m_sSaveLoadData.m_s32ClearCnt = rcSeqMgr.s32ClearCnt;
+		    m_sSaveLoadData.m_bOptionCameraMode = rcSeqMgr.bOptionCameraMode;
+		    m_sSaveLoadData.m_bMirrorMode = rcSeqMgr.bMirrorMode;
+		    m_sSaveLoadData.m_bTpsMode = rcSeqMgr.bTpsMode;
 
             m_sSaveLoadData.m_eLanguage = cyviLix.clskSys.RS().eLanguage;
 
@@ -365,9 +364,9 @@ namespace aVoxelAct
 		    }
 
 		    /* その他ローディング処理 */
-		    clsSeqMgr rcScqMgr = clsSeqMgr.RS();
-		    rcScqMgr.s32ClearCnt = m_sSaveLoadData.m_s32ClearCnt;
-		    rcScqMgr.bOptionCameraMode = m_sSaveLoadData.m_bOptionCameraMode;
+		    clsSeqMgr rcSeqMgr = clsSeqMgr.RS();
+		    rcSeqMgr.s32ClearCnt = m_sSaveLoadData.m_s32ClearCnt;
+		    rcSeqMgr.bOptionCameraMode = m_sSaveLoadData.m_bOptionCameraMode;
             cyviLix.clskSys.RS().eLanguage = m_sSaveLoadData.m_eLanguage;
 
 		    m_bBoot = false;
