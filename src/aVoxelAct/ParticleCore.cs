@@ -68,13 +68,13 @@ namespace aVoxelAct {
             }
         }
         public void render() {
-            Vector2 sMropのdebug; sMropのdebug = Vector2.Zero;
-            clskMisc.get3d2Screen2d(ref m_cParticleDetail_polygon.m_sPos, ref sMropのdebug);
+            Vector2 sPos_screen; sPos_screen = Vector2.Zero;
+            clskMisc.get3d2Screen2d(ref m_cParticleDetail_polygon.m_sPos, ref sPos_screen);
             clskMisc.GPC(m_cParticleDetail_polygon.m_sColor);
             if (!m_rcSeqMgr.bMirrorMode) {
-                clskMisc.GP2((int)sMropのdebug.X + 36, (int)sMropのdebug.Y, m_cParticleDetail_polygon.m_rcStr);
+                clskMisc.GP2((int)sPos_screen.X + 36, (int)sPos_screen.Y, m_cParticleDetail_polygon.m_rcStr);
             }else {
-                clskMisc.GP2(-(int)sMropのdebug.X +clskSys.s32Width - 100, (int)sMropのdebug.Y, m_cParticleDetail_polygon.m_rcStr);
+                clskMisc.GP2(-(int)sPos_screen.X +clskSys.s32Width - 100, (int)sPos_screen.Y, m_cParticleDetail_polygon.m_rcStr);
             }
         }
     }

@@ -68,7 +68,7 @@ namespace aVoxelAct
         {
             cyviLix.clskMisc.SUPER_ASSERT(
                 clsEasyMenu.tSingletonInstance != null ,
-                (uint)0x11074D45 , "... not exsit Singleton"
+                0x11074D45u , "... not exsit Singleton"
             );
             return ( clsEasyMenu.tSingletonInstance );
         }

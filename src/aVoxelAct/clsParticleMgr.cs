@@ -237,14 +237,14 @@ namespace aVoxelAct
 														( 255.0f / 255.0f ), 1.0f );
 	
 					float	f32FallK = 0.0f;
-					float	f32YOfs	 = 0.0f;
+					float	f32XOfs	 = 0.0f;
 					
 					// DIR___RIGHT shifts the drops 2 toward negative X and pushes them that way by
 					// 0.5, DIR___LEFT mirrors this, and other directions add neither.
 					if( eDir == clskMisc.enmDir.DIR___RIGHT	)
-					{						f32FallK = -0.5f;		f32YOfs = -2.0f;				}
+					{						f32FallK = -0.5f;		f32XOfs = -2.0f;				}
 					else if( eDir == clskMisc.enmDir.DIR___LEFT	)
-					{						f32FallK =  0.5f;		f32YOfs =  2.0f;				}
+					{						f32FallK =  0.5f;		f32XOfs =  2.0f;				}
 
 
 					for( int i = 0; i < 20; i++ )
@@ -258,7 +258,7 @@ namespace aVoxelAct
 						Vector3 pos = rsPos + vel;
 						pos.Y += 6f;	
 						vel.X += f32FallK;
-						pos.X += f32YOfs;
+						pos.X += f32XOfs;
 						addParticleObjects( ref s32Add, ref pos, ref vel, ref sColor, f32TimeK,f32G );			
 					}
 
@@ -407,14 +407,14 @@ namespace aVoxelAct
 														( 255.0f / 255.0f ), 1.0f );
 
 					float	f32FallK	= 0.0f;
-					float	f32YOfs		= 0.0f;
+					float	f32XOfs		= 0.0f;
 
 					// DIR___RIGHT shifts the bubbles 6 toward negative X and DIR___LEFT shifts
 					// them 6 toward positive X; other directions leave them centred.
 					if( eDir == clskMisc.enmDir.DIR___RIGHT	)
-					{							f32YOfs   = -6.0f;				}
+					{							f32XOfs   = -6.0f;				}
 					else if( eDir == clskMisc.enmDir.DIR___LEFT	)
-					{							f32YOfs   = +6.0f;				}
+					{							f32XOfs   = +6.0f;				}
 				
 				
 					Vector3 vel		= new Vector3();
@@ -426,7 +426,7 @@ namespace aVoxelAct
 				
 						Vector3 pos = rsPos + vel;
 						vel.X += f32FallK;
-						pos.X += f32YOfs;
+						pos.X += f32XOfs;
 						addParticleObjects( ref s32Add, ref pos, ref vel, ref sColor, f32TimeK,f32G );			
 					}
 
@@ -460,16 +460,16 @@ namespace aVoxelAct
 						)
 		{
 						int s32Up = ( MAX_PARTICLES_POLYGON );
-			int s32 = m_s32Particles_polygon_array;
+			int s32No = m_s32Particles_polygon_array;
 			for ( int i = 0; i < s32Up; i++ )
 			{
 				//	取り敢えず回して空いているのを探す
-				s32 = ( s32 + 1 ) & ( MAX_PARTICLES_POLYGON - 1);
-				if( m_cParticleCore_polygon_list[s32].bWake == false )
+				s32No = ( s32No + 1 ) & ( MAX_PARTICLES_POLYGON - 1);
+				if( m_cParticleCore_polygon_list[s32No].bWake == false )
 				{
 					//	見つけたら作って即戻る
-					m_s32Particles_polygon_array = s32;
-					m_cParticleCore_polygon_list[s32].wakeup( eType, ref rsPos, ref rsColor, rcStr );
+					m_s32Particles_polygon_array = s32No;
+					m_cParticleCore_polygon_list[s32No].wakeup( eType, ref rsPos, ref rsColor, rcStr );
 					return;
 				}
 			}

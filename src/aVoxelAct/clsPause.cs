@@ -316,12 +316,12 @@ namespace aVoxelAct
 
 				clskMisc.GPC( Color.White );
 
-				uint u32SkillFlag = 0x00000002;
+				uint u32SkillFlag = clsEntity.KL___MELEE;
 
 				int x = 300, y = 240;
 				int s32Cnt = 0;
 
-				while( u32SkillFlag != 0x100 ){
+				while( u32SkillFlag != clsEntity.KL___MAX ){
 					switch( u32Skill & u32SkillFlag ){
 						case clsEntity.KL___KABE:
 						{

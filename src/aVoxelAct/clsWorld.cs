@@ -127,8 +127,7 @@ public class clsWorld : clskLikeTask
 
         m_f32RealTime += m_rcSys.f32ElapsedSec_update;  //20秒でRealTimeどうぞ.
 
-        float f = m_f32RealTime * (1.0f / m_of32RealTimeChangeSec);
-        clskMath.LinearIpoColor3( ref m_sColor_sky, ref m_sColor_sky_start, ref m_asColor_sky[m_s32RealTimeNo], f);
+        clskMath.LinearIpoColor3( ref m_sColor_sky, ref m_sColor_sky_start, ref m_asColor_sky[m_s32RealTimeNo], m_f32RealTime * (1.0f / m_of32RealTimeChangeSec));
 
         if (m_of32RealTimeChangeSec < m_f32RealTime) {
             m_f32RealTime = 0.0f;
@@ -156,8 +155,6 @@ public class clsWorld : clskLikeTask
     {
         //back--forward 形式
 
-        BasicEffect cBasicEffect = m_rcSys.cBasicEffect;
-        
         updateRealTime();
 
         updateLight();
@@ -178,8 +175,8 @@ public class clsWorld : clskLikeTask
         Matrix sScaleMtx = Matrix.CreateScale(f32Scale);
 
         m_rcSys.cEffect.CurrentTechnique = m_rcEffect.Techniques["technique_Indirect"];
-        m_rcSys.cEffect.Parameters["gTexture0"].SetValue(m_rcGame1.cTextures[1]);
-        m_rcSys.cEffect.Parameters["gTexture1"].SetValue(m_rcGame1.cTextures[2]);
+        m_rcSys.cEffect.Parameters["gTexture0"].SetValue(m_rcGame1.cTextures[(int)clsGame1.enmAlwaysTex.TX___SKY00]);
+        m_rcSys.cEffect.Parameters["gTexture1"].SetValue(m_rcGame1.cTextures[(int)clsGame1.enmAlwaysTex.TX___INDIRECT00]);
         m_rcEffect.Parameters["g_mWorldViewProjection"].SetValue(sScaleMtx * m_rcCamera.m_sViewPersMtx);
         m_rcEffect.Parameters["g_fIndirectForce"].SetValue(0.005f);
         m_sPos_sky.X = m_rcSys.f32GameCnt * 0.0002f;
@@ -188,11 +185,7 @@ public class clsWorld : clskLikeTask
             Matrix.CreateTranslation(m_sPos_sky);
         m_rcEffect.Parameters["g_mTex1Mtx"].SetValue(sScaleMtx_sky);
 
-        ref VertexPositionColorTexture rsVertices_sky0 = ref m_sVertices_sky[0];
-        ref VertexPositionColorTexture rsVertices_sky1 = ref m_sVertices_sky[1];
-        ref VertexPositionColorTexture rsVertices_sky2 = ref m_sVertices_sky[2];
-        ref VertexPositionColorTexture rsVertices_sky3 = ref m_sVertices_sky[3];
-        rsVertices_sky0.Color = rsVertices_sky1.Color = rsVertices_sky2.Color = rsVertices_sky3.Color = m_sColor_sky;
+        m_sVertices_sky[0].Color = m_sVertices_sky[1].Color = m_sVertices_sky[2].Color = m_sVertices_sky[3].Color = m_sColor_sky;
 
         m_rcRender3d.setMatrix();
         m_rcRender3d.setTexture();

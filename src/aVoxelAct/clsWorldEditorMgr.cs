@@ -357,10 +357,10 @@ namespace aVoxelAct
             rcMapChip.m_cBlocks = rcBlockInfos.m_ocBlocks_anims[(m_rcSys.s32GameCnt >> 4) + (rcMapChip.m_s32No >> 1) & 1];
             clsBlocks rcBlocks = rcMapChip.m_cBlocks;
 
-            float f32RotZ = 0;
+            float f32RotY = 0;
             if (!rcMapChip.checkState(clsEntity.ST___RIGHT_DIR)) {
                 rcMapChip.m_sPos.X -= 0.1f;
-                f32RotZ = (float)Math.PI * 1.0f;
+                f32RotY = (float)Math.PI * 1.0f;
             }
             else {
                 rcMapChip.m_sPos.X += 0.1f;
@@ -407,7 +407,7 @@ namespace aVoxelAct
                 }
             }
 
-            rcMapChip.updateWorldMatrixRotY(f32RotZ);
+            rcMapChip.updateWorldMatrixRotY(f32RotY);
         }
 
         private void updateEnemy_killerdaina(clsMapChip rcMapChip, clsBlockInfo rcBlockInfos)

@@ -26,9 +26,9 @@ namespace aVoxelAct {
         public static readonly VertexDeclaration VertexDecl = new VertexDeclaration(
 
             Marshal.SizeOf(typeof(stcParticleObject)),
-            new VertexElement((int)0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 0),
-            new VertexElement((int)4 * 4, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
-            new VertexElement((int)4 * 8, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2)
+            new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 0),
+            new VertexElement(4 * 4, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
+            new VertexElement(4 * 8, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2)
         );
 
         public void resetPar() {
