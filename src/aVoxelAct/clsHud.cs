@@ -191,7 +191,7 @@ public class clsHud : clskLikeTask
 	public void			render()
 	{
 		if(180 < m_rcPeripheral.cPadM.u32UnInputFrame)		m_s32RenderBlackBeltFrame	= 1;
-		if(clskMisc.checkBit_b(m_rcPeripheral.cPadM.u32Beta, 983920u))		m_s32RenderBlackBeltFrame	= 180;
+		if(clskMisc.checkBit_b(m_rcPeripheral.cPadM.u32Beta, clskPad.P_L1 | clskPad.P_R1 | clskPad.P_SL | clskPad.P_L3 | clskPad.P_R3 | clskPad.P_UP | clskPad.P_DOWN | clskPad.P_RIGHT | clskPad.P_LEFT))		m_s32RenderBlackBeltFrame	= 180;
 
 		if(m_bRenderButton)		renderButton();
 

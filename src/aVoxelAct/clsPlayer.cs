@@ -389,7 +389,7 @@ namespace aVoxelAct
 				setState( ST___B_DASH );
 
 				cyviLix.clskMisc.enmDir eDir = m_eDir;
-				if( checkState( 0x20040 ) == true )
+				if( checkState( ST___GRIP | ST___GET ) == true )
 					eDir = cyviLix.clskMisc.enmDir.DIR___NONE;
 
 				m_rcParticleMgr.add(
@@ -405,7 +405,7 @@ namespace aVoxelAct
 
 			Vector2 sSt = m_rcPeripheral.cPadM.sL1;
 
-			if( checkState( 0x24414 ) == false )
+			if( checkState( ST___MELEE | ST___JITANDA | ST___HOLD | ST___PUT | ST___GET ) == false )
 				m_sVel.X  +=  ( sSt.X * f32Vel2 ) * m_f32Mirror;
 
 			if( checkState( ST___FREEZE ) == false )
@@ -439,7 +439,7 @@ namespace aVoxelAct
 
 
 
-			if( checkState( 0xC0 ) == true  )
+			if( checkState( ST___GRIP | ST___GRIP_HANG ) == true  )
 			{
 				if( sSt.Y < 0 ) m_sPos.Y += sSt.Y * f32Vel2 * -.5f;
 				else if( 0 < sSt.Y ) m_sPos.Y += sSt.Y * f32Vel2 * -1.5f;
@@ -476,7 +476,7 @@ namespace aVoxelAct
 			{
 				setState( ST___HOLD );
 				
-				if( checkState( 0xC0 ) == false )
+				if( checkState( ST___GRIP | ST___GRIP_HANG ) == false )
 					setState( ST___HOLD_COLLI );
 
 				m_f32MotionSec = 0;
@@ -484,7 +484,7 @@ namespace aVoxelAct
 			}
 			else
 			{
-				if( checkState( 0xC0 ) == false )
+				if( checkState( ST___GRIP | ST___GRIP_HANG ) == false )
 				{
 					resetState( ST___HOLDING );
 					setState( ST___PUT );
@@ -507,7 +507,7 @@ namespace aVoxelAct
 			{
 				if( checkState( ST___JITANDA ) == false )
 				{
-					setState( 0x30 ); // ティロリロリロン
+					setState( ST___JITANDA | ST___JITANDA_COLLI ); // ティロリロリロン
 					m_f32MotionSec = 0;
 				}
 			}
@@ -515,7 +515,7 @@ namespace aVoxelAct
 			{
 				if( checkState( ST___MELEE ) == false )
 				{
-					setState( 0x0C ); // ヒャッハー
+					setState( ST___MELEE | ST___MELEE_COLLI ); // ヒャッハー
 					m_f32MotionSec = 0;
 				}
 			}
@@ -642,14 +642,14 @@ namespace aVoxelAct
 
 
 
-			if( checkState( 0xC0 ) == true  ) // 掴んだ時、ブロックから低くジャンプしない
+			if( checkState( ST___GRIP | ST___GRIP_HANG ) == true  ) // 掴んだ時、ブロックから低くジャンプしない
 				m_sPos.Y = m_sPos_old.Y;
 
 
 
 			float  f32Vel = m_of32Param_JumpVelY * m_f32Elapsed1_update;
 
-			if( checkState( 0x10002 ) == true  )
+			if( checkState( ST___GROUND | ST___WATER ) == true  )
 			{
 				resetState( ST___2JUMP );
 				m_rcSoundMgr.play( "se_jump_1" );
@@ -856,7 +856,7 @@ namespace aVoxelAct
 					if( eTaskMode == (uint)enmTaskMode.LT___GAME_CLEAR && cyviLix.clskFade.RS().isMaxAndDead() == true )
 						clsGameMgr.RS().bGameClear = true;
 
-					if( checkState( 0x224616 ) == false )
+					if( checkState( ST___GROUND | ST___MELEE | ST___JITANDA | ST___KABE | ST___HOLD | ST___PUT | ST___GET | ST___JET_PACK ) == false )
 						m_sMatrix_rot = Matrix.CreateRotationZ( m_rcSys.f32GameCnt * m_of32Param_AirRotZ * m_f32Elapsed1_update )
 						              * Matrix.CreateRotationY( m_f32Rad_y );
 					else if( checkState( ST___GRIP_HANG ) == true )
@@ -1020,7 +1020,7 @@ namespace aVoxelAct
 
 			if( checkState_old( ST___KABE ) == false )
 				m_rcSoundMgr.play( "se_grip_0" );
-			setState( 0x202 ); // 入力は左右キーではない
+			setState( ST___GROUND | ST___KABE ); // 入力は左右キーではない
 
 			m_sVel.Y = 0;
 
@@ -1042,7 +1042,7 @@ namespace aVoxelAct
 		/// </summary>
 		private void colli()
 		{
-			resetState( 0x4102C2 );
+			resetState( ST___GROUND | ST___GRIP | ST___GRIP_HANG | ST___KABE | ST___WATER | ST___FREEZE );
 			clsBlocks  cBlocks = m_cBlocks[ (int)enmMotionNo.MN___WALK0 ];
 
 
@@ -1068,7 +1068,7 @@ namespace aVoxelAct
 					   , cBlocks.s32BdX_h - 2
 					   , (float)cBlocks.s32BdY_h
 					   , out rcMapChip
-					   , 0x06
+					   , clsBlockInfo.BS___HIT | clsBlockInfo.BS___GET
 					   )
 				&&  ( false == m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) )
 				)
@@ -1174,7 +1174,7 @@ namespace aVoxelAct
 					   , cBlocks.s32BdX_h - 2
 					   , (float)cBlocks.s32BdY_h
 					   , out rcMapChip
-					   , 0x06, ST___HOLD )
+					   , clsBlockInfo.BS___HIT | clsBlockInfo.BS___GET, ST___HOLD )
 				)
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
@@ -1233,7 +1233,7 @@ namespace aVoxelAct
 				  , (float)cBlocks.s32BdX_h
 				  , (float)cBlocks.s32BdY_h - 2
 				  , out rcMapChip
-				  , 0x06, ST___HOLD )
+				  , clsBlockInfo.BS___HIT | clsBlockInfo.BS___GET, ST___HOLD )
 				)
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
@@ -1259,7 +1259,7 @@ namespace aVoxelAct
 							if( m_sPos_old.X < sPos_next.X
 							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
-							 && false == checkState( 0x202 ) // ループ中止
+							 && false == checkState( ST___GROUND | ST___KABE ) // ループ中止
 							)
 								setKabe();
 						}
@@ -1279,7 +1279,7 @@ namespace aVoxelAct
 				  , (float)cBlocks.s32BdX_h
 				  , (float)cBlocks.s32BdY_h - 2
 				  , out rcMapChip
-				  , 0x06, ST___HOLD )
+				  , clsBlockInfo.BS___HIT | clsBlockInfo.BS___GET, ST___HOLD )
 				)
 				{
 					if( m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) == false )
@@ -1300,7 +1300,7 @@ namespace aVoxelAct
 							if( sPos_next.X < m_sPos_old.X
 							 && cyviLix.clskMisc.checkBit_b( rcMapChip.m_orcBlockInfo.m_ou32BlockState, clsBlockInfo.BS___KABE ) == true
 							 && 0 > m_sVel.Y // カベにぶつかりながら Y方向も下向きに移動し、壁掴み入力をしていると、壁はりつく。この処理は下降中でないと起こさないように
-							 && false == checkState( 0x202 ) // ループ中止
+							 && false == checkState( ST___GROUND | ST___KABE ) // ループ中止
 							)
 								setKabe();
 						}
@@ -1320,7 +1320,7 @@ namespace aVoxelAct
 					   , (float)cBlocks.s32BdX_h
 					   , (float)cBlocks.s32BdY_h - 2
 					   , out rcMapChip
-					   , 0x06, ST___HOLD )
+					   , clsBlockInfo.BS___HIT | clsBlockInfo.BS___GET, ST___HOLD )
 				&&  ( false == m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) )
 				)
 				{
@@ -1334,7 +1334,7 @@ namespace aVoxelAct
 
 
 			// 格闘・掴み 前方判定
-			if( checkState( 0x808 ) == true )
+			if( checkState( ST___MELEE_COLLI | ST___HOLD_COLLI ) == true )
 			{
 				float  f32Dir = 1;
 				if( checkState( ST___RIGHT_DIR ) == false ) f32Dir = -1;
@@ -1349,7 +1349,7 @@ namespace aVoxelAct
 					   , (float)cBlocks.s32BdX_h
 					   , (float)cBlocks.s32BdY_h - 2
 					   , out rcMapChip
-					   , 0x42000 )
+					   , clsBlockInfo.BS___HOLD | clsBlockInfo.BS___MELEE )
 				&&  ( false == m_rcWorldEditorMgr.getStateMapChip( rcMapChip ) )
 				)
 				{
@@ -1383,13 +1383,13 @@ namespace aVoxelAct
 
 				if( clsBlockInfo.enmBlockType.BT___OBJ_ROPE_X_0 == rcMapChip.m_orcBlockInfo.m_oeBlockType )
 				{
-					if( m_rcPeripheral.cPadM.beta( clskPad.P_A1_DOWN ) == false || m_rcPeripheral.cPadM.beta( 201326592 ) == true )
+					if( m_rcPeripheral.cPadM.beta( clskPad.P_A1_DOWN ) == false || m_rcPeripheral.cPadM.beta( clskPad.P_A1_RIGHT | clskPad.P_A1_LEFT ) == true )
 					{
 						m_sPos.Y = rcMapChip.m_sPos.Y - 5;
 						setState( ST___GRIP_HANG );
 						m_sVel.Y = 0;
 						setState( ST___GROUND );
-						if( checkState_old( 0xC0 ) == false )
+						if( checkState_old( ST___GRIP | ST___GRIP_HANG ) == false )
 							m_rcSoundMgr.play( "se_grip_0" );
 					}
 				}
@@ -1400,7 +1400,7 @@ namespace aVoxelAct
 						m_sPos.X = rcMapChip.m_sPos.X;
 					m_sVel.Y = 0;
 					setState( ST___GROUND );
-					if( checkState_old( 0xC0 ) == false )
+					if( checkState_old( ST___GRIP | ST___GRIP_HANG ) == false )
 						m_rcSoundMgr.play( "se_grip_0" );
 				}
 			}
@@ -1456,7 +1456,7 @@ namespace aVoxelAct
 
 
 			// schedule 1st
-			if( checkState( ST___GROUND ) == false && checkState( 0x14 ) == false )
+			if( checkState( ST___GROUND ) == false && checkState( ST___MELEE | ST___JITANDA ) == false )
 				m_eMotionNo = enmMotionNo.MN___WALK0;
 			//schedule 2nd
 			if( checkState( ST___DAMAGE ) == true && m_of32Param_damageAnimSec < m_f32DamageSec  )  // モーションでなくダメージフラグ自体に
@@ -1518,7 +1518,7 @@ namespace aVoxelAct
 				if( m_of32Param_MeleeSec < m_f32MotionSec  )
 				{
 					m_eMotionNo = enmMotionNo.MN___WALK0;
-					resetState( 0x0C );
+					resetState( ST___MELEE | ST___MELEE_COLLI );
 				}
 			}
 			else if( checkState( ST___JITANDA ) == true )
@@ -1540,13 +1540,13 @@ namespace aVoxelAct
 					else
 					{
 						m_eMotionNo = enmMotionNo.MN___WALK0;
-						resetState( 0x30 );
+						resetState( ST___JITANDA | ST___JITANDA_COLLI );
 					}
 				}
 			}
 
 
-			else if( checkState( 0x4400 ) == true )
+			else if( checkState( ST___HOLD | ST___PUT ) == true )
 			{
 				m_eMotionNo = enmMotionNo.MN___HOLD0;
 
@@ -1556,11 +1556,11 @@ namespace aVoxelAct
 					{
 						setState( ST___HOLDING );
 					}
-					resetState( 0x5C00 );
+					resetState( ST___HOLD | ST___HOLD_COLLI | ST___HOLD_GET | ST___PUT );
 				}
 			}
 
-			else if( checkState( 0xC0 ) == true )
+			else if( checkState( ST___GRIP | ST___GRIP_HANG ) == true )
 			{
 				if( ( m_eMotionNo != enmMotionNo.MN___GRIP0 && m_eMotionNo != enmMotionNo.MN___GRIP1 )
 				 || ( m_sPos.X != m_sPos_old.X || m_sPos.Y != m_sPos_old.Y )
